@@ -1,0 +1,5 @@
+namespace RenneNix {
+    public interface IAccessoFile {
+        string GetLocalFilePath(string filename);
+    }
+}

@@ -1,0 +1,7 @@
+namespace RenneNix
+{
+    public interface IKeyboardHelper
+    {
+        void HideKeyboard();
+    }
+}

@@ -1,0 +1,5 @@
+namespace RenneNix {
+    public interface IServizi {
+        string RecuperaLinguaggio();
+    }
+}
