@@ -72,11 +72,11 @@ namespace RenneNix
                                 TextColor = (Color)Application.Current.Resources["colore_grigio"],
                                 Style = (Style)Application.Current.Resources["lbInformazione"]
                             },
-                            lbSerial= new Label
+                            (lbSerial= new Label
                             {
                                 TextColor = (Color)Application.Current.Resources["colore_principale"],
                                 Style = (Style)Application.Current.Resources["lbVersione"]
-                            },
+                            }),
                         }
                     },
 
@@ -92,11 +92,11 @@ namespace RenneNix
                                 TextColor = (Color)Application.Current.Resources["colore_grigio"],
                                 Style = (Style)Application.Current.Resources["lbInformazione"]
                             },
-                            lbHardware= new Label
+                            (lbHardware= new Label
                             {
                                 TextColor = (Color)Application.Current.Resources["colore_principale"],
                                 Style = (Style)Application.Current.Resources["lbVersione"]
-                            },
+                            }),
                         }
                     },
 
@@ -112,11 +112,11 @@ namespace RenneNix
                                 TextColor = (Color)Application.Current.Resources["colore_grigio"],
                                 Style = (Style)Application.Current.Resources["lbInformazione"]
                             },
-                            lbFirmware= new Label
+                            (lbFirmware= new Label
                             {
                                 TextColor = (Color)Application.Current.Resources["colore_principale"],
                                 Style = (Style)Application.Current.Resources["lbVersione"]
-                            },
+                            }),
                         }
                     },
 
@@ -132,11 +132,11 @@ namespace RenneNix
                                 TextColor = (Color)Application.Current.Resources["colore_grigio"],
                                 Style = (Style)Application.Current.Resources["lbInformazione"]
                             },
-                            lbSoftware= new Label
+                            (lbSoftware= new Label
                             {
                                 TextColor = (Color)Application.Current.Resources["colore_principale"],
                                 Style = (Style)Application.Current.Resources["lbVersione"]
-                            },
+                            }),
                         }
                     },
 
@@ -152,11 +152,11 @@ namespace RenneNix
                                 TextColor = (Color)Application.Current.Resources["colore_grigio"],
                                 Style = (Style)Application.Current.Resources["lbInformazione"]
                             },
-                            lbManu= new Label
+                            (lbManu= new Label
                             {
                                 TextColor = (Color)Application.Current.Resources["colore_principale"],
                                 Style = (Style)Application.Current.Resources["lbVersione"]
-                            },
+                            }),
                         }
                     },
 
@@ -172,11 +172,11 @@ namespace RenneNix
                                 TextColor = (Color)Application.Current.Resources["colore_grigio"],
                                 Style = (Style)Application.Current.Resources["lbInformazione"]
                             },
-                            lbModel= new Label
+                            (lbModel= new Label
                             {
                                 TextColor = (Color)Application.Current.Resources["colore_principale"],
                                 Style = (Style)Application.Current.Resources["lbVersione"]
-                            },
+                            }),
                         }
                     },
                 }

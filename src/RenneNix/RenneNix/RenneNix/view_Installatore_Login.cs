@@ -76,10 +76,10 @@ namespace RenneNix
                                 Text = Resx.AppResources.label_user,
                                 Style = (Style)Application.Current.Resources["lbEdit"]
                             },
-                            edUser=new Entry
+                            (edUser=new Entry
                             {
                                 Style = (Style)Application.Current.Resources["edEdit"]
-                            },
+                            }),
                         }
                     },
 
@@ -95,10 +95,10 @@ namespace RenneNix
                                 Text = Resx.AppResources.label_password,
                                 Style = (Style)Application.Current.Resources["lbEdit"]
                             },
-                            edPassword=new Entry
+                            (edPassword=new Entry
                             {
                                 Style = (Style)Application.Current.Resources["edEdit"]
-                            },
+                            }),
                         }
                     },
                      new StackLayout

@@ -1,0 +1,31 @@
+// Stand-in for SkiaSharp.Views.Forms (not served here): a canvas view that paints on a real SkiaSharp raster
+// surface of its size when it is invalidated and when the host lays it out at a new size.
+using System;
+using Xamarin.Forms;
+
+namespace SkiaSharp.Views.Forms
+{
+    public class SKPaintSurfaceEventArgs : EventArgs
+    {
+        public SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info) => (Surface, Info) = (surface, info);
+        public SKSurface Surface { get; }
+        public SKImageInfo Info { get; }
+    }
+
+    public class SKCanvasView : View
+    {
+        public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
+
+        public void InvalidateSurface()
+        {
+            if (Width < 1 || Height < 1) return;
+            var info = new SKImageInfo((int)Width, (int)Height);
+            using (SKSurface surface = SKSurface.Create(info))
+            {
+                PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, info));
+            }
+        }
+
+        protected override void OnSizeAllocated(double width, double height) => InvalidateSurface();
+    }
+}
