@@ -255,7 +255,7 @@ namespace RenneNix
                             else
                             {
                                 numSerInfo = 3;
-                                numServizio = 0;
+                                numServizio = 2;
                             }
 
                             services = await App.Dispositivo.GetServicesAsync();
