@@ -11,7 +11,6 @@ namespace PCLStorage
 
     public interface IFile
     {
-        string Path { get; }
         Task<string> ReadAllTextAsync();
         Task WriteAllTextAsync(string contents);
         Task DeleteAsync();

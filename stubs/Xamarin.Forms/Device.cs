@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Forms
 {
-    public enum TargetIdiom { Unsupported, Phone, Tablet }
+    public enum TargetIdiom { Phone, Tablet }
 
     /// <summary>The phone's UI thread: runs what is posted to it, in order, as the SynchronizationContext of its awaits.</summary>
     public sealed class MainThread : SynchronizationContext

@@ -26,7 +26,7 @@ namespace Xamarin.Forms
 
         public virtual bool Focus()
         {
-            Focused?.Invoke(this, new FocusEventArgs(this, true));
+            Focused?.Invoke(this, new FocusEventArgs());
             return true;
         }
 
@@ -169,13 +169,16 @@ namespace Xamarin.Forms
         public bool IsRunning { get; set; }
     }
 
-    /// <summary>Focused, it opens its items as a dialog; the choice sets SelectedIndex.</summary>
+    /// <summary>Focused, it opens its items as a dialog; the choice sets SelectedIndex, which the items bound.</summary>
     public class Picker : View
     {
         int selectedIndex = -1;
+        readonly ObservableCollection<string> items = new ObservableCollection<string>();
+
+        public Picker() => items.CollectionChanged += (s, e) => SelectedIndex = Math.Min(SelectedIndex, items.Count - 1);
 
         public string Title { get; set; }
-        public IList<string> Items { get; } = new List<string>();
+        public IList<string> Items => items;
         public event EventHandler SelectedIndexChanged;
 
         public int SelectedIndex
@@ -192,7 +195,7 @@ namespace Xamarin.Forms
         public override bool Focus()
         {
             base.Focus();
-            new Dialog(Title, null, Items.ToList(), choice => SelectedIndex = choice);
+            new Dialog(Title, null, items.ToList(), choice => SelectedIndex = choice);
             return true;
         }
     }

@@ -48,7 +48,6 @@ namespace Xamarin.Forms
 
         public NavigationPage(Page root) => stack.Add(root);
 
-        public IReadOnlyList<Page> NavigationStack => stack;
         public Page CurrentPage => stack[stack.Count - 1];
         public override IEnumerable<Element> LogicalChildren => One(CurrentPage);
 

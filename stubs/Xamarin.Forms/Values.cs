@@ -26,7 +26,7 @@ namespace Xamarin.Forms
     public enum StackOrientation { Vertical, Horizontal }
     public enum ScrollOrientation { Vertical, Horizontal }
     public enum Aspect { AspectFit, AspectFill }
-    public enum GridUnitType { Absolute, Star, Auto }
+    public enum GridUnitType { Star, Auto }
 
     public record struct GridLength(double Value, GridUnitType GridUnitType)
     {
@@ -81,12 +81,7 @@ namespace Xamarin.Forms
         public object Parameter { get; }
     }
 
-    public class FocusEventArgs : EventArgs
-    {
-        public FocusEventArgs(VisualElement visualElement, bool isFocused) => (VisualElement, IsFocused) = (visualElement, isFocused);
-        public VisualElement VisualElement { get; }
-        public bool IsFocused { get; }
-    }
+    public class FocusEventArgs : EventArgs { }
 
     public interface IGestureRecognizer { }
 

@@ -153,12 +153,12 @@ namespace RenneNix.Tests
             Assert.Contains("Press the button of the new remote now.", s.Esegui("tap Start"));
             Assert.DoesNotContain("Logout", s.Esegui("tap menu.png"));
             s.Attendi("(mode0.png)");
-            Assert.InRange(rossa.Pressioni.Single().TotalSeconds, 1.9, 2.5);
+            Assert.Equal(new[] { 2 }, rossa.Pressioni.Select(p => (int)Math.Round(p.TotalSeconds)));
 
             s.Esegui("tap menu.png", "tap Radio remote", "tap Reset");
             Assert.Contains("Please wait: the radio remotes are being reset.", s.Esegui("tap Reset all"));
             s.Attendi(Resx.AppResources.mes_reset_tel);
-            Assert.Equal(new[] { 2, 5 }, rossa.Pressioni.Skip(1).Select(p => (int)Math.Round(p.TotalSeconds)));
+            Assert.Equal(new[] { 2, 2, 5 }, rossa.Pressioni.Select(p => (int)Math.Round(p.TotalSeconds)));
         }
 
         [Fact]
