@@ -104,7 +104,7 @@ namespace RenneNix.Tests
             s.Connetti("Rossa");
             s.Esegui("tap Graph", "tap M3");
             await Task.Delay(500);
-            Frame[] modi = Sessione.Albero().OfType<Frame>().Where(f => f.Content is Label l && l.Text.StartsWith("M")).ToArray();
+            Frame[] modi = Telefono.Visibili().OfType<Frame>().Where(f => f.Content is Label l && l.Text.StartsWith("M")).ToArray();
             Assert.Equal(new[] { false, false, false, true }, modi.Select(f => f.BackgroundColor == (Color)Application.Current.Resources["colore_principale"]));
 
             // Il punto: 300 e -200 cm/s2 su una tela di 360, a 2 g dal centro al bordo
@@ -113,7 +113,7 @@ namespace RenneNix.Tests
             Assert.Equal(SKColors.Black, await punto.Task.WaitAsync(TimeSpan.FromSeconds(5)));
 
             // L'inviluppo dei massimi salvati: 1 g, a meta' del raggio
-            SKCanvasView inviluppo = Sessione.Albero().OfType<SKCanvasView>().First(c => c != App.grafico_punto);
+            SKCanvasView inviluppo = Telefono.Visibili().OfType<SKCanvasView>().First(c => c != App.grafico_punto);
             SKColor dentro = default, fuori = default;
             inviluppo.PaintSurface += (o, e) => (dentro, fuori) = (Pixel(e.Surface, 240, 160), Pixel(e.Surface, 300, 160));
             await Device.InvokeOnMainThreadAsync(() => { inviluppo.InvalidateSurface(); return 0; });

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -84,15 +83,6 @@ namespace RenneNix.Tests
             Attendi(alias);
             Esegui("tap " + alias);
             return Attendi("(mode0.png)");
-        }
-
-        /// <summary>
-        /// Gli elementi della pagina in cima
-        /// </summary>
-        public static IEnumerable<Element> Albero(Element elemento = null)
-        {
-            elemento = elemento ?? ((NavigationPage)Application.Current.MainPage).CurrentPage;
-            return new[] { elemento }.Concat(elemento.LogicalChildren.SelectMany(Albero));
         }
 
         public void Dispose()

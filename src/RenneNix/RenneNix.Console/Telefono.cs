@@ -121,7 +121,7 @@ namespace RenneNix
         /// <summary>
         /// Gli elementi visibili della pagina in cima, in ordine
         /// </summary>
-        static IEnumerable<VisualElement> Visibili(Element elemento = null)
+        public static IEnumerable<VisualElement> Visibili(Element elemento = null)
         {
             elemento = elemento ?? ((NavigationPage)Application.Current.MainPage).CurrentPage;
             if (elemento is VisualElement vista && vista.IsVisible)
