@@ -1,6 +1,6 @@
 // Stand-in for a RenneNix centralina, the device the radio reaches (a device can't be had here). Its services come
 // in Android's order: Generic Access, Generic Attribute, Device Information (six values), the RenneNix service
-// with 45adc301 (write) and 45adc302 (notify). It takes the frames [command, object, maskl, maskh, lo, hi, 0, 0]:
+// with 45adc301 (write) and 45adc302 (notify); on iOS, which does not list the first two, from Device Information. It takes the frames [command, object, maskl, maskh, lo, hi, 0, 0]:
 // command 1 sets, 3 saves what is set of that object; object 8 the mode, 9 the axes (mask 1 x, 2 y, 4 z; tenths of
 // a degree), 10 the valve, 6 the radio-remote line (pressed while not 0). While updates are on it notifies about
 // every 100 ms [0, mode, y lo, y hi, x lo, x hi, 0, 0]: the car's acceleration plus gravity in cm/s2, seen through
@@ -32,6 +32,7 @@ namespace Plugin.BLE
         public string Name { get; }
         public int MontaggioX, MontaggioY, MontaggioZ, AccelerazioneX, AccelerazioneY;
         public bool Connessa { get; internal set; }
+        internal string Piattaforma;
         public Dictionary<(int Oggetto, int Maschera), short> Impostati { get; } = new Dictionary<(int, int), short>();
         public Dictionary<(int Oggetto, int Maschera), short> Salvati { get; } = new Dictionary<(int, int), short>();
         /// <summary>How long each press of the radio-remote line lasted.</summary>
@@ -48,7 +49,7 @@ namespace Plugin.BLE
                     .Select((uuid, i) => new Caratteristica(Uuid(uuid), Encoding.UTF8.GetBytes(Informazioni[i]))).ToArray()),
                 new Servizio(new Caratteristica(Guid.Parse("45adc301-58aa-1093-7821-cd3265213409"), new byte[8]) { Scrittura = Ricevi },
                     new Caratteristica(Guid.Parse("45adc302-58aa-1093-7821-cd3265213409"), new byte[8]) { Notifica = Lettura, Centralina = this }),
-            });
+            }.Skip(Piattaforma == "iOS" ? 2 : 0).ToList());
         }
 
         static Guid Uuid(int breve) => Guid.Parse($"0000{breve:x4}-0000-1000-8000-00805f9b34fb");

@@ -1,6 +1,7 @@
 // Stand-in for the phone's Bluetooth LE radio behind Plugin.BLE (not served here). IsOn is the phone's switch,
 // set by the host; a scan lasts ScanTimeout ms and finds each centralina in range once; connecting reaches a
-// centralina by its Id. Which centraline are in range is a setting:
+// centralina by its Id. The host hands it the phone's platform as it starts (Avvia): on iOS the radio reports its
+// state once, shortly after, and the centraline list their services as iOS does. Which centraline are in range is a setting:
 //   PLUGIN_BLE_CENTRALINE     names, each with its mounting in tenths of a degree: "T_Uno@35,-25,0;T_Due" (default "T_0001;T_0002")
 //   PLUGIN_BLE_ACCELERAZIONE  the car's acceleration in cm/s2, "x,y" (default "0,0")
 using System;
@@ -21,6 +22,8 @@ namespace Plugin.BLE
 
         public List<Centralina> InPortata { get; }
         public int ScanTimeout { get; set; } = 2000;
+        /// <summary>The phone's platform, as Device.RuntimePlatform names it.</summary>
+        public string Piattaforma { get; private set; } = "Android";
         public IAdapter Adapter => this;
         public event EventHandler<BluetoothStateChangedArgs> StateChanged;
         public event EventHandler<DeviceEventArgs> DeviceDiscovered;
@@ -34,6 +37,15 @@ namespace Plugin.BLE
                 isOn = value;
                 StateChanged?.Invoke(this, new BluetoothStateChangedArgs());
             }
+        }
+
+        /// <summary>Starts in the phone; on iOS, as CoreBluetooth does, the state is reported once, shortly after.</summary>
+        public async void Avvia(string piattaforma)
+        {
+            Piattaforma = piattaforma;
+            if (piattaforma != "iOS") return;
+            await Task.Delay(100);
+            StateChanged?.Invoke(this, new BluetoothStateChangedArgs());
         }
 
         public async Task StartScanningForDevicesAsync()
@@ -57,6 +69,7 @@ namespace Plugin.BLE
                 throw new DeviceConnectionException(deviceGuid, null, "Device not in range");
             }
             centralina.Connessa = true;
+            centralina.Piattaforma = Piattaforma;
             return Task.FromResult<IDevice>(centralina);
         }
 

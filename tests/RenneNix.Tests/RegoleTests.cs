@@ -115,11 +115,10 @@ namespace RenneNix.Tests
         {
             var rossa = new Centralina("T_Rossa");
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa }, piattaforma: Device.iOS);
-            // iOS: the app loads when the radio reports its state
-            s.Esegui("bluetooth off", "bluetooth on");
-            s.Attendi("Rossa");
-            s.Esegui("tap Rossa");
-            s.Attendi("M0");
+            // iOS: the app loads when the radio reports its state, and finds the services at iOS's indexes
+            s.Connetti("Rossa");
+            s.Esegui("tap M2");
+            Assert.Equal(2, rossa.Impostati[(8, 1)]);
             // The check that the connection came through ends 5 s after the tap
             s.Esegui("wait 5.5", "tap menu.png", "tap Logout");
             s.Attendi("My cars");

@@ -26,14 +26,18 @@ namespace RenneNix
         public bool Chiusa { get; private set; }
 
         /// <summary>
-        /// Registra i servizi e avvia l'app sul thread UI
+        /// Registra i servizi, avvia la radio sulla piattaforma del telefono e l'app sul thread UI
         /// </summary>
         public Telefono()
         {
             DependencyService.Register<IAccessoFile, AccessoFile>();
             DependencyService.Register<IKeyboardHelper, KeyboardHelper>();
             Device.StartMainThread();
-            SulThreadUI(() => new App());
+            SulThreadUI(() =>
+            {
+                ((Radio)CrossBluetoothLE.Current).Avvia(Device.RuntimePlatform);
+                return new App();
+            });
         }
 
         static T SulThreadUI<T>(Func<T> azione)
