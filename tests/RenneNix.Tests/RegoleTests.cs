@@ -23,7 +23,7 @@ namespace RenneNix.Tests
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa });
             s.Connetti("Rossa");
             // N, NE, E, SE, S, SW, W, NW
-            foreach (var (x, y) in new[] { (0, 500), (300, 300), (600, 0), (350, -350), (0, -700), (-250, -250), (-450, 0), (-400, 400) })
+            foreach (var (x, y) in new[] { (0, 500), (450, 450), (600, 0), (350, -350), (0, -700), (-250, -250), (-450, 0), (-400, 400) })
             {
                 (rossa.AccelerazioneX, rossa.AccelerazioneY) = (x, y);
                 Thread.Sleep(400);
@@ -31,7 +31,7 @@ namespace RenneNix.Tests
             s.Esegui("tap menu.png", "tap Logout");
             s.Attendi("My cars");
             ana_Lettura l = JsonConvert.DeserializeObject<ana_Lettura>(File.ReadAllText(s.Percorso("Lettura.txt")));
-            Assert.Equal(new short[] { 500, 300, 600, -350, -700, -250, -450, 400 }, new[] { l.p1, l.p2, l.p3, l.p4, l.p5, l.p6, l.p7, l.p8 });
+            Assert.Equal(new short[] { 500, 450, 600, -350, -700, -250, -450, 400 }, new[] { l.p1, l.p2, l.p3, l.p4, l.p5, l.p6, l.p7, l.p8 });
         }
 
         [Fact]

@@ -734,7 +734,7 @@ namespace RenneNix
                         App.lettura.p6 = myPunti.y;
                     }
                     // 10
-                    if (myPunti.y > (Math.Abs(myPunti.x) - versione) && myPunti.y < (Math.Abs(myPunti.x) + versione) && myPunti.y > App.lettura.p8)
+                    if (myPunti.y > (-myPunti.x - versione) && myPunti.y < (-myPunti.x + versione) && myPunti.y > App.lettura.p8)
                     {
                         // Aggiorno il Valore massimo
                         App.lettura.p8 = myPunti.y;
