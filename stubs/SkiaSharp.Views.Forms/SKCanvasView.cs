@@ -1,5 +1,5 @@
 // Stand-in for SkiaSharp.Views.Forms (not served here): a canvas view that paints on a real SkiaSharp raster
-// surface of its size when it is invalidated and when the host lays it out at a new size.
+// surface of its size when it is invalidated and when the host lays it out at a new size, and keeps what it painted.
 using System;
 using Xamarin.Forms;
 
@@ -16,6 +16,9 @@ namespace SkiaSharp.Views.Forms
     {
         public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
 
+        /// <summary>What the last PaintSurface painted, for the host to show without painting again.</summary>
+        public SKBitmap LastPainted { get; private set; }
+
         public void InvalidateSurface()
         {
             if (Width < 1 || Height < 1) return;
@@ -23,6 +26,11 @@ namespace SkiaSharp.Views.Forms
             using (SKSurface surface = SKSurface.Create(info))
             {
                 PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, info));
+                LastPainted?.Dispose();
+                using (SKImage image = surface.Snapshot())
+                {
+                    LastPainted = SKBitmap.FromImage(image);
+                }
             }
         }
 

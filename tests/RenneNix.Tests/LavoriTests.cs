@@ -267,7 +267,7 @@ namespace RenneNix.Tests
             foreach (var messaggio in messaggi)
             {
                 await Device.InvokeOnMainThreadAsync(() => App.MyNavigationPage.PushAsync(new pag_Messaggio(messaggio.Key), false));
-                Assert.Equal("(close.png)\n" + messaggio.Value, s.Telefono.Schermo());
+                Assert.Equal(">(close.png)<\n" + messaggio.Value, s.Telefono.Schermo());
                 Assert.Contains("No controller found.", s.Esegui("tap close.png"));
             }
         }

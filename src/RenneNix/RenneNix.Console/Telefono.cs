@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using Plugin.BLE;
 using Plugin.Messaging;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 
 namespace RenneNix
@@ -19,6 +22,11 @@ namespace RenneNix
         /// Mail e chiamate gia' mostrate
         /// </summary>
         int mailMostrate, chiamateMostrate;
+
+        /// <summary>
+        /// Il segno di ogni colore dipinto sulle tele, nell'ordine in cui compaiono
+        /// </summary>
+        readonly Dictionary<SKColor, char> segni = new Dictionary<SKColor, char>();
 
         /// <summary>
         /// L'app e' stata chiusa
@@ -139,7 +147,8 @@ namespace RenneNix
         }
 
         /// <summary>
-        /// Lo schermo come testo: etichette, campi numerati, immagini, attesa, dialogo, mail e chiamate
+        /// Lo schermo come testo: etichette, campi numerati, immagini, attesa, tele, dialogo, mail e chiamate;
+        /// quel che sta in una vista di sfondo diverso da quello dei suoi fratelli tra > e <
         /// </summary>
         public string Schermo()
         {
@@ -150,14 +159,17 @@ namespace RenneNix
                 int campo = 0;
                 foreach (VisualElement vista in Visibili())
                 {
-                    switch (vista)
+                    IEnumerable<string> stampa = vista switch
                     {
-                        case Label etichetta when !string.IsNullOrEmpty(etichetta.Text): righe.Add(etichetta.Text); break;
-                        case Entry voce: righe.Add($"[{++campo}] {voce.Text}"); break;
-                        case Image immagine when immagine.Opacity == 1: righe.Add($"({immagine.Source?.File})"); break;
-                        case Image immagine: righe.Add(FormattableString.Invariant($"({immagine.Source?.File} {immagine.Opacity})")); break;
-                        case ActivityIndicator attesa when attesa.IsRunning: righe.Add("(...)"); break;
-                    }
+                        Label etichetta when !string.IsNullOrEmpty(etichetta.Text) => new[] { etichetta.Text },
+                        Entry voce => new[] { $"[{++campo}] {voce.Text}" },
+                        Image immagine when immagine.Opacity == 1 => new[] { $"({immagine.Source?.File})" },
+                        Image immagine => new[] { FormattableString.Invariant($"({immagine.Source?.File} {immagine.Opacity})") },
+                        ActivityIndicator attesa when attesa.IsRunning => new[] { "(...)" },
+                        SKCanvasView tela when tela.LastPainted != null => Blocco(tela.LastPainted),
+                        _ => Enumerable.Empty<string>(),
+                    };
+                    righe.AddRange(Segnata(vista) ? stampa.Select(riga => $">{riga}<") : stampa);
                 }
                 if (Dialog.Open != null)
                 {
@@ -171,6 +183,53 @@ namespace RenneNix
                 chiamateMostrate = telefono.Calls.Count;
                 return string.Join("\n", righe);
             });
+        }
+
+        /// <summary>
+        /// La vista, o una che la contiene, ha uno sfondo diverso da quello che hanno tutti gli altri fratelli (almeno due)
+        /// </summary>
+        static bool Segnata(Element elemento)
+        {
+            for (; elemento is View vista && vista.Parent != null; elemento = elemento.Parent)
+            {
+                VisualElement[] altri = vista.Parent.LogicalChildren.OfType<VisualElement>().Where(f => f != vista).ToArray();
+                if (altri.Length >= 2 && altri.All(f => f.BackgroundColor == altri[0].BackgroundColor) && vista.BackgroundColor != altri[0].BackgroundColor)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Quel che la tela ha dipinto per ultimo, un carattere ogni 10 x 20 px tra | e |: spazio dove non c'e' nulla,
+        /// altrimenti il segno del colore piu' scuro della cella
+        /// </summary>
+        IEnumerable<string> Blocco(SKBitmap dipinto)
+        {
+            SKColor[] pixel = dipinto.Pixels;
+            for (int y = 0; y < dipinto.Height; y += 20)
+            {
+                StringBuilder riga = new StringBuilder("|");
+                for (int x = 0; x < dipinto.Width; x += 10)
+                {
+                    SKColor[] cella = (from py in Enumerable.Range(y, Math.Min(20, dipinto.Height - y))
+                                       from px in Enumerable.Range(x, Math.Min(10, dipinto.Width - x))
+                                       select pixel[py * dipinto.Width + px]).Where(c => c.Alpha > 0).ToArray();
+                    if (cella.Length == 0)
+                    {
+                        riga.Append(' ');
+                        continue;
+                    }
+                    SKColor colore = cella.MinBy(c => c.Red * 299 + c.Green * 587 + c.Blue * 114);
+                    if (!segni.ContainsKey(colore))
+                    {
+                        segni[colore] = segni.Count < 8 ? "#:o+*x=%"[segni.Count] : '?';
+                    }
+                    riga.Append(segni[colore]);
+                }
+                yield return riga.Append('|').ToString();
+            }
         }
     }
 }
