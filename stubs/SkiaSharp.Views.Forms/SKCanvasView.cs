@@ -23,15 +23,13 @@ namespace SkiaSharp.Views.Forms
         {
             if (Width < 1 || Height < 1) return;
             var info = new SKImageInfo((int)Width, (int)Height);
-            using (SKSurface surface = SKSurface.Create(info))
+            var painted = new SKBitmap(info);
+            using (SKSurface surface = SKSurface.Create(info, painted.GetPixels(), info.RowBytes))
             {
                 PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, info));
-                LastPainted?.Dispose();
-                using (SKImage image = surface.Snapshot())
-                {
-                    LastPainted = SKBitmap.FromImage(image);
-                }
             }
+            LastPainted?.Dispose();
+            LastPainted = painted;
         }
 
         protected override void OnSizeAllocated(double width, double height) => InvalidateSurface();
