@@ -1,10 +1,11 @@
 // Stand-in for a RenneNix centralina, the device the radio reaches (a device can't be had here). Its services come
 // in Android's order: Generic Access, Generic Attribute, Device Information (six values), the RenneNix service
-// with 45adc301 (write) and 45adc302 (notify); on iOS, which does not list the first two, from Device Information. It takes the frames [command, object, maskl, maskh, lo, hi, 0, 0]:
-// command 1 sets, 3 saves what is set of that object; object 8 the mode, 9 the axes (mask 1 x, 2 y, 4 z; tenths of
-// a degree), 10 the valve, 6 the radio-remote line (pressed while not 0). While updates are on it notifies about
-// every 100 ms [0, mode, y lo, y hi, x lo, x hi, 0, 0]: the car's acceleration plus gravity in cm/s2, seen through
-// the difference between the mounting and the axes written.
+// with 45adc301 (write) and 45adc302 (notify); on iOS, which does not list the first two, from Device Information.
+// It takes the frames [command, object, maskl, maskh, lo, hi, 0, 0]: command 1 sets, 3 saves what is set of that
+// object; object 8 the mode, 9 the axes (mask 1 x, 2 y, 4 z; tenths of a degree), 10 the valve, 6 the radio-remote
+// line (pressed while not 0). While updates are on it notifies about every 100 ms [0, mode, y lo, y hi, x lo, x hi,
+// 0, 0]: the car's acceleration plus gravity in cm/s2, seen through the difference between the mounting and the
+// axes written.
 using System;
 using System.Collections.Generic;
 using System.Linq;
