@@ -136,11 +136,13 @@ namespace Plugin.BLE
             return Task.CompletedTask;
         }
 
+        /// <summary>Half a period first: the centralina's clock is not the phone's, so the notifications don't keep in step
+        /// with the app's own delays (a 1 s wait would end with the tenth notification).</summary>
         async void Notifiche(int mio)
         {
-            while (true)
+            for (int attesa = 50; ; attesa = 100)
             {
-                await Task.Delay(100);
+                await Task.Delay(attesa);
                 if (giro != mio || !Centralina.Connessa) return;
                 Value = Notifica();
                 ValueUpdated?.Invoke(this, new CharacteristicUpdatedEventArgs(this));
