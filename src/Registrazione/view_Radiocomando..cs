@@ -260,11 +260,24 @@ namespace RenneNix
             catch (DeviceConnectionException ex)
             {
                 var d = ex.ToString();
+                Errore();
             }
             catch (Exception ex)
             {
                 var d = ex.ToString();
+                Errore();
             }
+        }
+
+        //centralina non raggiunta: fine attesa, radiocomando da capo e messaggio
+        void Errore()
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                App.attesaApp = false;
+                App.myPadre.Radiocomando();
+                App.myPadre.CentralinaOccupata();
+            });
         }
     }
 }

@@ -153,6 +153,7 @@ namespace Xamarin.Forms
     {
         public string Text { get; set; }
         public Keyboard Keyboard { get; set; }
+        public bool IsPassword { get; set; }
     }
 
     public class Image : View

@@ -89,7 +89,7 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty CommandParameterProperty = new BindableProperty();
         public object CommandParameter => GetValue(CommandParameterProperty);
-        public EventHandler Tapped { get; set; }
+        public event EventHandler Tapped;
 
         /// <summary>What the platform calls when the view it is on is touched.</summary>
         public void SendTapped(View sender) => Tapped?.Invoke(sender, new TappedEventArgs(CommandParameter));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Plugin.BLE;
@@ -107,10 +108,11 @@ namespace RenneNix.Tests
             Frame[] modi = Telefono.Visibili().OfType<Frame>().Where(f => f.Content is Label l && l.Text.StartsWith("M")).ToArray();
             Assert.Equal(new[] { false, false, false, true }, modi.Select(f => f.BackgroundColor == (Color)Application.Current.Resources["colore_principale"]));
 
-            // Il punto: 300 e -200 cm/s2 su una tela di 360, a 2 g dal centro al bordo
-            var punto = new TaskCompletionSource<SKColor>(TaskCreationOptions.RunContinuationsAsynchronously);
-            App.grafico_punto.PaintSurface += (o, e) => punto.TrySetResult(Pixel(e.Surface, 208, 198));
-            Assert.Equal(SKColors.Black, await punto.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+            // Il punto: 300 e -200 cm/s2 su una tela di 360, a 2 g dal centro al bordo; due disegni senza lettura nuova
+            SKColor punto = default;
+            App.grafico_punto.PaintSurface += (o, e) => punto = Pixel(e.Surface, 208, 198);
+            await Device.InvokeOnMainThreadAsync(() => { App.grafico_punto.InvalidateSurface(); App.grafico_punto.InvalidateSurface(); return 0; });
+            Assert.Equal(SKColors.Black, punto);
 
             // L'inviluppo dei massimi salvati: 1 g, a meta' del raggio
             SKCanvasView inviluppo = Telefono.Visibili().OfType<SKCanvasView>().First(c => c != App.grafico_punto);
@@ -159,6 +161,13 @@ namespace RenneNix.Tests
             Assert.Contains("Please wait: the radio remotes are being reset.", s.Esegui("tap Reset all"));
             s.Attendi(Resx.AppResources.mes_reset_tel);
             Assert.Equal(new[] { 2, 2, 5 }, rossa.Pressioni.Select(p => (int)Math.Round(p.TotalSeconds)));
+
+            // La centralina si disconnette durante la sequenza: messaggio, e il radiocomando torna com'era
+            s.Esegui("tap menu.png", "tap Radio remote", "tap Start");
+            CrossBluetoothLE.Current.Adapter.DisconnectDeviceAsync(rossa);
+            s.Attendi(Resx.AppResources.mes_centralina_occupata);
+            Assert.Contains("Start", s.Esegui("tap close.png"));
+            Assert.False(App.attesaApp);
         }
 
         [Fact]
@@ -209,25 +218,41 @@ namespace RenneNix.Tests
             var rossa = new Centralina("T_Rossa");
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa }, login: true);
             s.Connetti("Rossa");
-            s.Esegui("tap menu.png", "tap Installer", "type 1 10", "type 2 90", "type 3 500", "tap Send");
+            Assert.Single(Regex.Matches(s.Esegui("tap menu.png", "tap Installer"), Resx.AppResources.titolo_valvola));
+            s.Esegui("type 1 10", "type 2 90", "type 3 500", "tap Send");
             s.Attendi("Valve saved. Go to Remote to try it.");
             Assert.Equal(new short[] { 10, 90, 500 }, new[] { 1, 2, 4 }.Select(m => rossa.Salvati[(10, m)]));
+
+            // Centralina disconnessa: messaggio, e i valori da inviare di nuovo
+            CrossBluetoothLE.Current.Adapter.DisconnectDeviceAsync(rossa);
+            s.Esegui("tap menu.png", "tap Installer", "tap Send");
+            s.Attendi(Resx.AppResources.mes_centralina_occupata);
+            Assert.Contains("Send", s.Esegui("tap close.png"));
+            Assert.False(App.attesaApp);
         }
 
         [Fact]
         public void J13_orientation_cycles_the_mountings_and_calibrates_the_axes()
         {
-            var rossa = new Centralina("T_Rossa", 35, -25, 0);
+            // Montata dietro, il montaggio mostrato all'inizio
+            var rossa = new Centralina("T_Rossa", 35, 875, 0);
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa }, login: true);
             s.Connetti("Rossa");
             s.Esegui("tap menu.png", "tap Installer", "tap Mounting");
-            Assert.Contains("(flat_right.jpg)", s.Esegui("tap chevron_up.png"));
-            Assert.Contains("(flat_down.jpg)", s.Esegui("tap chevron_down.png"));
+            Assert.Contains("(flat_front.jpg)", s.Esegui("tap chevron_up.png"));
+            Assert.Contains("(flat_rear.jpg)", s.Esegui("tap chevron_down.png"));
             Assert.Contains(Resx.AppResources.mes_orientamento1, s.Esegui("tap information_variant_white.png"));
             s.Esegui("tap close.png", "tap Calibrate");
             s.Attendi("Mounting saved. Go to Graph to check it.", 60);
             Assert.InRange(rossa.Salvati[(9, 1)], 25, 45);
-            Assert.InRange(rossa.Salvati[(9, 2)], -35, -15);
+            Assert.InRange(rossa.Salvati[(9, 2)], 865, 885);
+
+            // Centralina disconnessa: messaggio, e la calibrazione da rifare
+            CrossBluetoothLE.Current.Adapter.DisconnectDeviceAsync(rossa);
+            s.Esegui("tap menu.png", "tap Installer", "tap Mounting", "tap Calibrate");
+            s.Attendi(Resx.AppResources.mes_centralina_occupata);
+            Assert.Contains("Calibrate", s.Esegui("tap close.png"));
+            Assert.False(App.attesaApp);
         }
 
         [Fact]

@@ -59,8 +59,10 @@ namespace RenneNix.Tests
             s.Esegui("tap menu.png", "tap Installer");
             Assert.Contains("Fill in all the fields.", s.Esegui("tap Login"));
             Assert.Contains("Fill in all the fields.", s.Esegui("tap OK", "type 1", "type 2 secret", "tap Login"));
-            Assert.Contains("The e-mail is not valid.", s.Esegui("tap OK", "type 1 mario.rossi", "tap Login"));
-            Assert.Contains("Wrong password.", s.Esegui("tap OK", "type 1 mario.rossi@example.com", "tap Login"));
+            Assert.DoesNotContain("secret", s.Esegui("tap OK"));
+            Assert.Contains("The e-mail is not valid.", s.Esegui("type 1 mario.rossi", "tap Login"));
+            // Un dominio di piu' di tre lettere e' valido
+            Assert.Contains("Wrong password.", s.Esegui("tap OK", "type 1 mario.rossi@example.info", "tap Login"));
             Assert.False(File.Exists(s.Percorso("Login.txt")) || App.loginEffettuato);
         }
 
@@ -126,6 +128,11 @@ namespace RenneNix.Tests
             int secondi = int.Parse(Regex.Match(schermo, @"try again in (\d+) seconds").Groups[1].Value);
             Assert.InRange(secondi, 25, 30);
             Assert.Equal("", App.connesso);
+
+            // Lasciata con il back del telefono, allo scadere non chiude la pagina che c'e' ora
+            s.Esegui("back", "tap menu.png");
+            App.dataDisconnessione = DateTime.Now;
+            Assert.Contains("New remote", s.Esegui("wait 2"));
         }
     }
 }

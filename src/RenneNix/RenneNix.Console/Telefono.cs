@@ -162,6 +162,7 @@ namespace RenneNix
                     IEnumerable<string> stampa = vista switch
                     {
                         Label etichetta when !string.IsNullOrEmpty(etichetta.Text) => new[] { etichetta.Text },
+                        Entry voce when voce.IsPassword => new[] { $"[{++campo}] {new string('*', voce.Text?.Length ?? 0)}" },
                         Entry voce => new[] { $"[{++campo}] {voce.Text}" },
                         Image immagine when immagine.Opacity == 1 => new[] { $"({immagine.Source?.File})" },
                         Image immagine => new[] { FormattableString.Invariant($"({immagine.Source?.File} {immagine.Opacity})") },

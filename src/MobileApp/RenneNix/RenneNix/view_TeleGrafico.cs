@@ -784,17 +784,18 @@ namespace RenneNix
 			double posizioneY = Convert.ToDouble(App.pdY) / 981 * HeightCanvas/ scaleMax;
 			double posizioneX = Convert.ToDouble(App.pdX) / 981 * HeightCanvas / scaleMax;
 
+			short puntoY;
 			if (App.pdY > 0)
 			{ 
-				App.pdY = Convert.ToInt16(-(posizioneY));
+				puntoY = Convert.ToInt16(-(posizioneY));
 			}
 			else
 			{
-				App.pdY = Convert.ToInt16(Math.Abs(posizioneY));
+				puntoY = Convert.ToInt16(Math.Abs(posizioneY));
 			}
-			App.pdX = Convert.ToInt16(posizioneX);
+			short puntoX = Convert.ToInt16(posizioneX);
 
-			App.disegno_punto.DrawCircle(App.pdX, App.pdY, dimensionePunto, GrayFillPanint);
+			App.disegno_punto.DrawCircle(puntoX, puntoY, dimensionePunto, GrayFillPanint);
 			App.disegno_punto.Restore();
 		}
 

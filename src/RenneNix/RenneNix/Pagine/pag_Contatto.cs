@@ -46,6 +46,9 @@ namespace RenneNix
         /// </summary>
         void AggiungiPulsante(string testo, EventHandler click)
         {
+            TapGestureRecognizer TapPulsante = new TapGestureRecognizer();
+            TapPulsante.Tapped += click;
+
             slContenuto.Children.Add(new Frame
             {
                 Style = (Style)Application.Current.Resources["frPulsante"],
@@ -56,7 +59,7 @@ namespace RenneNix
                     Style = (Style)Application.Current.Resources["lbPulsante"],
                     TextColor = (Color)Application.Current.Resources["colore_principale"]
                 },
-                GestureRecognizers = { new TapGestureRecognizer { Tapped = click } }
+                GestureRecognizers = { TapPulsante }
             });
         }
 

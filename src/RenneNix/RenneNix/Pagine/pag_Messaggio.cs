@@ -228,6 +228,13 @@ namespace RenneNix
 
             App.MyNavigationPage.PopAsync(true);
         }
+
+        // BACK DEL TELEFONO
+        protected override bool OnBackButtonPressed()
+        {
+            tempo = false;
+            return base.OnBackButtonPressed();
+        }
     }
 
 }

@@ -49,6 +49,10 @@ namespace RenneNix
                 }
             };
 
+            // Tap: delete data
+            TapGestureRecognizer TapPulsante = new TapGestureRecognizer();
+            TapPulsante.Tapped += TapPulsante_Tapped;
+
             // Center box
             ScrollView scrollkview = new ScrollView
             {
@@ -196,7 +200,7 @@ namespace RenneNix
                     Style = (Style)Application.Current.Resources["lbPulsante"],
                     TextColor = (Color)Application.Current.Resources["colore_principale"]
                 },
-                GestureRecognizers = { new TapGestureRecognizer { Tapped = TapPulsante_Tapped } }
+                GestureRecognizers = { TapPulsante }
             });
             
 

@@ -38,6 +38,12 @@ namespace RenneNix
                 }
             };
 
+            // Taps: request password, login
+            TapGestureRecognizer TapLink = new TapGestureRecognizer();
+            TapLink.Tapped += TapLink_Tapped;
+            TapGestureRecognizer TapPulsante = new TapGestureRecognizer();
+            TapPulsante.Tapped += TapPulsante_Tapped;
+
             // Center box
             ScrollView scrollkview = new ScrollView();
             StackLayout slCentrale = new StackLayout
@@ -97,6 +103,7 @@ namespace RenneNix
                             },
                             (edPassword=new Entry
                             {
+                                IsPassword = true,
                                 Style = (Style)Application.Current.Resources["edEdit"]
                             }),
                         }
@@ -119,7 +126,7 @@ namespace RenneNix
                                 Style = (Style)Application.Current.Resources["boxLink"]
                             },
                         },
-                        GestureRecognizers = { new TapGestureRecognizer { Tapped = TapLink_Tapped } }
+                        GestureRecognizers = { TapLink }
                     },
                 }
             };
@@ -136,7 +143,7 @@ namespace RenneNix
                         Style = (Style)Application.Current.Resources["lbPulsante"],
                         TextColor = (Color)Application.Current.Resources["colore_secondario"]
                     },
-                    GestureRecognizers = { new TapGestureRecognizer { Tapped = TapPulsante_Tapped } }
+                    GestureRecognizers = { TapPulsante }
                 });
             Content = slTutto;
         }
@@ -151,7 +158,7 @@ namespace RenneNix
             {
                 await App.MyNavigationPage.DisplayAlert(Resx.AppResources.mes_attenzione, Resx.AppResources.mes_tutti_campi, "OK");
             }
-            else  if (Regex.Match(edUser.Text, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Success)
+            else  if (Regex.Match(edUser.Text, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$").Success)
             {
                 if (edPassword.Text == "INSTALLER_PASSWORD_PLACEHOLDER")
                 {

@@ -184,7 +184,6 @@ namespace RenneNix
 
 
 
-            slCentroValvola.Children.Add(slTitoloValvola);
             slCentroValvola.Children.Add(lbPredefinitoValvola);
             slCentroValvola.Children.Add(slChiusaValvola);
             slCentroValvola.Children.Add(slApertaValvola);
@@ -250,7 +249,7 @@ namespace RenneNix
             slInizioSu.GestureRecognizers.Add(tgrInizioSu);
 
             imgOrientamento = new Image { Source = "flat_rear.jpg", Aspect = Aspect.AspectFill };
-            nomeImmagine = "flat_down.jpg";
+            nomeImmagine = "flat_rear.jpg";
 
             StackLayout slInizioGiu = new StackLayout { Style = (Style)Application.Current.Resources["slTitolo"] };
             Image imgInizioGiu = new Image { Source = "chevron_down.png", Style = (Style)Application.Current.Resources["imgDirezione"] };
@@ -365,263 +364,273 @@ namespace RenneNix
             grOrientamento.IsVisible = false;
             cts = new CancellationTokenSource();
 
-            int inizialeX = 0; int inizialeY = 0; int inizialeZ = 0;
+            try
+            {
+                int inizialeX = 0; int inizialeY = 0; int inizialeZ = 0;
 
-            if (nomeImmagine == "flat_down.jpg")
-            {
-                inizialeX = 0; inizialeY = 0; inizialeZ = 0;
-            }
-            if (nomeImmagine == "flat_front.jpg")
-            {
-                inizialeX = 0; inizialeY = 900; inizialeZ = 1800;
-            }
-            if (nomeImmagine == "flat_rear.jpg")
-            {
-                inizialeX = 0; inizialeY = 900; inizialeZ = 0;
-            }
-            if (nomeImmagine == "flat_left.jpg")
-            {
-                inizialeX = 0; inizialeY = 900; inizialeZ = 900;
-            }
-            if (nomeImmagine == "flat_right.jpg")
-            {
-                inizialeX = 0; inizialeY = 900; inizialeZ = -900;
-            }
+                if (nomeImmagine == "flat_down.jpg")
+                {
+                    inizialeX = 0; inizialeY = 0; inizialeZ = 0;
+                }
+                if (nomeImmagine == "flat_front.jpg")
+                {
+                    inizialeX = 0; inizialeY = 900; inizialeZ = 1800;
+                }
+                if (nomeImmagine == "flat_rear.jpg")
+                {
+                    inizialeX = 0; inizialeY = 900; inizialeZ = 0;
+                }
+                if (nomeImmagine == "flat_left.jpg")
+                {
+                    inizialeX = 0; inizialeY = 900; inizialeZ = 900;
+                }
+                if (nomeImmagine == "flat_right.jpg")
+                {
+                    inizialeX = 0; inizialeY = 900; inizialeZ = -900;
+                }
 
-            String versoX = "";
-            String versoY = "";
+                String versoX = "";
+                String versoY = "";
 
-            int pYI = 9000, pXI = 9000, pP = 9000, pN = 9000;
+                int pYI = 9000, pXI = 9000, pP = 9000, pN = 9000;
 
-            int finaleX = inizialeX, finaleY = inizialeY;
+                int finaleX = inizialeX, finaleY = inizialeY;
             
-            vX = new List<int>();
-            vY = new List<int>();
-            await App.leggi.StopUpdatesAsync();
-            await ScriviAssi(inizialeX, inizialeY, inizialeZ, cts.Token);
-            await Task.Delay(2000);
-            int valoreX;
-            int accV = 9000, pa = 9000, mxx = 9000; ;
-            for (int i = 1; i < vX.Count; i++)
-            {
-                if (mxx > Math.Abs(vX[i])) { mxx = Math.Abs(vX[i]); }
-                if (pa > Math.Abs(vY[i])) { pa = Math.Abs(vY[i]); }
-            }
+                vX = new List<int>();
+                vY = new List<int>();
+                await App.leggi.StopUpdatesAsync();
+                await ScriviAssi(inizialeX, inizialeY, inizialeZ, cts.Token);
+                await Task.Delay(2000);
+                int valoreX;
+                int accV = 9000, pa = 9000, mxx = 9000; ;
+                for (int i = 1; i < vX.Count; i++)
+                {
+                    if (mxx > Math.Abs(vX[i])) { mxx = Math.Abs(vX[i]); }
+                    if (pa > Math.Abs(vY[i])) { pa = Math.Abs(vY[i]); }
+                }
 
-            pXI = mxx;
-            pYI = pa;
+                pXI = mxx;
+                pYI = pa;
 
-            valoreX = inizialeX + 10;
-            vX = new List<int>();
-            vY = new List<int>();
-            await App.leggi.StopUpdatesAsync();
-            await ScriviAssi(valoreX, inizialeY, inizialeZ, cts.Token);
-            await Task.Delay(1000);
-            accV = 9000;
-            for (int i = 1; i < vX.Count; i++)
-            {
-                if (accV > Math.Abs(vX[i]))
-                { accV = Math.Abs(vX[i]); }
-            }
-            if (pP > accV) { pP = accV; }
-
-            valoreX = inizialeX - 10;
-            vX = new List<int>();
-            vY = new List<int>();
-            await App.leggi.StopUpdatesAsync();
-            await ScriviAssi(valoreX, inizialeY, inizialeZ, cts.Token);
-            await Task.Delay(1000);
-            accV = 9000;
-            for (int i = 1; i < vX.Count; i++)
-            {
-                if (accV > Math.Abs(vX[i]))
-                { accV = Math.Abs(vX[i]); }
-            }
-            if (pN > accV) { pN = accV; }
-
-            if (pXI > pN)
-            {
-                versoX = "-";
-                valoreX = inizialeX - 10;
-            }
-            if (pXI > pP)
-            {
-                versoX = "+";
                 valoreX = inizialeX + 10;
-            }
-            if (pXI <= (pN) && pXI <= (pP))
-            {
-                versoX = "";
-            }
-
-            if (versoX != "")
-            {
-                for (int i = 2; i < 12; i++)
+                vX = new List<int>();
+                vY = new List<int>();
+                await App.leggi.StopUpdatesAsync();
+                await ScriviAssi(valoreX, inizialeY, inizialeZ, cts.Token);
+                await Task.Delay(1000);
+                accV = 9000;
+                for (int i = 1; i < vX.Count; i++)
                 {
-                    finaleX = valoreX;
-                    if (versoX == "+")
+                    if (accV > Math.Abs(vX[i]))
+                    { accV = Math.Abs(vX[i]); }
+                }
+                if (pP > accV) { pP = accV; }
+
+                valoreX = inizialeX - 10;
+                vX = new List<int>();
+                vY = new List<int>();
+                await App.leggi.StopUpdatesAsync();
+                await ScriviAssi(valoreX, inizialeY, inizialeZ, cts.Token);
+                await Task.Delay(1000);
+                accV = 9000;
+                for (int i = 1; i < vX.Count; i++)
+                {
+                    if (accV > Math.Abs(vX[i]))
+                    { accV = Math.Abs(vX[i]); }
+                }
+                if (pN > accV) { pN = accV; }
+
+                if (pXI > pN)
+                {
+                    versoX = "-";
+                    valoreX = inizialeX - 10;
+                }
+                if (pXI > pP)
+                {
+                    versoX = "+";
+                    valoreX = inizialeX + 10;
+                }
+                if (pXI <= (pN) && pXI <= (pP))
+                {
+                    versoX = "";
+                }
+
+                if (versoX != "")
+                {
+                    for (int i = 2; i < 12; i++)
                     {
-                        valoreX = inizialeX + (i * 10);
-                    }
-                    else
-                    {
-                        valoreX = inizialeX - (i * 10);
-                    }
-                    vX = new List<int>();
-                    vY = new List<int>();
-                    await App.leggi.StopUpdatesAsync();
-                    await ScriviAssi(valoreX, inizialeY, inizialeZ, cts.Token);
-                    await Task.Delay(1000);
-                    accV = 9000;
-                    for (int z = 1; z < vX.Count; z++)
-                    {
-                        if (accV > Math.Abs(vX[z]))
+                        finaleX = valoreX;
+                        if (versoX == "+")
                         {
-                            accV = Math.Abs(vX[z]);
-                        }
-                    }
-                    if (versoX == "+")
-                    {
-                        if (pP <= accV)
-                        {
-                            break;
+                            valoreX = inizialeX + (i * 10);
                         }
                         else
                         {
-                            pP = accV;
+                            valoreX = inizialeX - (i * 10);
                         }
-                    }
-                    else
-                    {
-                        if (pN <= accV)
+                        vX = new List<int>();
+                        vY = new List<int>();
+                        await App.leggi.StopUpdatesAsync();
+                        await ScriviAssi(valoreX, inizialeY, inizialeZ, cts.Token);
+                        await Task.Delay(1000);
+                        accV = 9000;
+                        for (int z = 1; z < vX.Count; z++)
                         {
-                            break;
+                            if (accV > Math.Abs(vX[z]))
+                            {
+                                accV = Math.Abs(vX[z]);
+                            }
+                        }
+                        if (versoX == "+")
+                        {
+                            if (pP <= accV)
+                            {
+                                break;
+                            }
+                            else
+                            {
+                                pP = accV;
+                            }
                         }
                         else
                         {
-                            pN = accV;
+                            if (pN <= accV)
+                            {
+                                break;
+                            }
+                            else
+                            {
+                                pN = accV;
+                            }
                         }
                     }
                 }
-            }
 
-            await Task.Delay(1000);
+                await Task.Delay(1000);
 
-            pP = 9000; pN = 9000;
-            vX = new List<int>();
-            vY = new List<int>();
-            int valoreY = inizialeY + 10;
-            await App.leggi.StopUpdatesAsync();
-            await ScriviAssi(inizialeX, valoreY, inizialeZ, cts.Token);
-            await Task.Delay(1000);
-            int xry = 9000;
-            for (int i = 1; i < vY.Count; i++)
-            {
-                if (xry > Math.Abs(vY[i]))
+                pP = 9000; pN = 9000;
+                vX = new List<int>();
+                vY = new List<int>();
+                int valoreY = inizialeY + 10;
+                await App.leggi.StopUpdatesAsync();
+                await ScriviAssi(inizialeX, valoreY, inizialeZ, cts.Token);
+                await Task.Delay(1000);
+                int xry = 9000;
+                for (int i = 1; i < vY.Count; i++)
                 {
-                    xry = Math.Abs(vY[i]);
+                    if (xry > Math.Abs(vY[i]))
+                    {
+                        xry = Math.Abs(vY[i]);
+                    }
                 }
-            }
-            if (pP > xry) { pP = xry; }
+                if (pP > xry) { pP = xry; }
 
-            valoreY = inizialeY - 10;
-            vX = new List<int>();
-            vY = new List<int>();
-            await App.leggi.StopUpdatesAsync();
-            await ScriviAssi(inizialeX, valoreY, inizialeZ, cts.Token);
-            await Task.Delay(1000);
-            xry = 9000;
-            for (int i = 1; i < vY.Count; i++)
-            {
-                if (xry > Math.Abs(vY[i]))
-                { xry = Math.Abs(vY[i]); }
-            }
-            if (pN > xry) { pN = xry; }
-            versoY = "";
-            if (pYI > pN)
-            {
-                versoY = "-";
                 valoreY = inizialeY - 10;
-            }
-            if (pYI > pP)
-            {
-                versoY = "+";
-                valoreY = inizialeY + 10;
-            }
-            if (pYI <= (pN) && pYI <= (pP))
-            {
-                versoY = "";
-            }
-
-            if (versoY != "")
-            {
-                for (int i = 2; i < 12; i++)
+                vX = new List<int>();
+                vY = new List<int>();
+                await App.leggi.StopUpdatesAsync();
+                await ScriviAssi(inizialeX, valoreY, inizialeZ, cts.Token);
+                await Task.Delay(1000);
+                xry = 9000;
+                for (int i = 1; i < vY.Count; i++)
                 {
-                    finaleY = valoreY;
-                    if (versoY == "+")
+                    if (xry > Math.Abs(vY[i]))
+                    { xry = Math.Abs(vY[i]); }
+                }
+                if (pN > xry) { pN = xry; }
+                versoY = "";
+                if (pYI > pN)
+                {
+                    versoY = "-";
+                    valoreY = inizialeY - 10;
+                }
+                if (pYI > pP)
+                {
+                    versoY = "+";
+                    valoreY = inizialeY + 10;
+                }
+                if (pYI <= (pN) && pYI <= (pP))
+                {
+                    versoY = "";
+                }
+
+                if (versoY != "")
+                {
+                    for (int i = 2; i < 12; i++)
                     {
-                        valoreY = inizialeY + (i * 10);
-                    }
-                    else
-                    {
-                        valoreY = inizialeY - (i * 10);
-                    }
-                    vX = new List<int>();
-                    vY = new List<int>();
-                    await App.leggi.StopUpdatesAsync();
-                    await ScriviAssi(inizialeX, valoreY, inizialeZ, cts.Token);
-                    await Task.Delay(1000);
-                    xry = 9000;
-                    for (int z = 1; z < vY.Count; z++)
-                    {
-                        if (xry > Math.Abs(vY[z]))
+                        finaleY = valoreY;
+                        if (versoY == "+")
                         {
-                            xry = Math.Abs(vY[z]);
-                        }
-                    }
-                    if (versoY == "+")
-                    {
-                        if (pP < xry)
-                        {
-                            break;
-                        }
-                        else
-                        {
-                            pP = xry;
-                        }
-                    }
-                    else
-                    {
-                        if (pN < xry)
-                        {
-                            break;
+                            valoreY = inizialeY + (i * 10);
                         }
                         else
                         {
-                            pN = xry;
+                            valoreY = inizialeY - (i * 10);
+                        }
+                        vX = new List<int>();
+                        vY = new List<int>();
+                        await App.leggi.StopUpdatesAsync();
+                        await ScriviAssi(inizialeX, valoreY, inizialeZ, cts.Token);
+                        await Task.Delay(1000);
+                        xry = 9000;
+                        for (int z = 1; z < vY.Count; z++)
+                        {
+                            if (xry > Math.Abs(vY[z]))
+                            {
+                                xry = Math.Abs(vY[z]);
+                            }
+                        }
+                        if (versoY == "+")
+                        {
+                            if (pP < xry)
+                            {
+                                break;
+                            }
+                            else
+                            {
+                                pP = xry;
+                            }
+                        }
+                        else
+                        {
+                            if (pN < xry)
+                            {
+                                break;
+                            }
+                            else
+                            {
+                                pN = xry;
+                            }
                         }
                     }
                 }
+
+
+
+
+
+                await App.leggi.StopUpdatesAsync();
+                await ScriviAssi(finaleX, finaleY, inizialeZ, cts.Token);
+                await Task.Delay(1000);
+                byte[] data = { 3, 9, 0, 0, 0, 0, 0, 0 };
+                await App.scrivi.WriteAsync(data);
+                await Task.Delay(100);
+                App.attesaApp = false;
+                if (cts != null)
+                {
+                    cts.Cancel();
+                }
+
+                lbMesOrientamento.Text = String.Format(AppResources.mes_ok_orientamento, AppResources.menu_grafico);
+                aiOrientamento.IsVisible = false;
             }
-
-
-
-
-
-            await App.leggi.StopUpdatesAsync();
-            await ScriviAssi(finaleX, finaleY, inizialeZ, cts.Token);
-            await Task.Delay(1000);
-            byte[] data = { 3, 9, 0, 0, 0, 0, 0, 0 };
-            await App.scrivi.WriteAsync(data);
-            await Task.Delay(100);
-            App.attesaApp = false;
-            if (cts != null)
+            catch (Exception)
             {
-                cts.Cancel();
+                App.attesaApp = false;
+                slMesOrientamento.IsVisible = false;
+                grOrientamento.IsVisible = true;
+                App.myPadre.CentralinaOccupata();
             }
-
-            lbMesOrientamento.Text = String.Format(AppResources.mes_ok_orientamento, AppResources.menu_grafico);
-            aiOrientamento.IsVisible = false;
         }
 
 
@@ -708,39 +717,49 @@ namespace RenneNix
                 slMesValvola.IsVisible = true;
                 aiValvola.IsVisible = true;
                 grValvola.IsVisible = false;
-                byte[] sv = BitConverter.GetBytes(Convert.ToInt16(edChiuso.Text.ToString())); ;
-                byte b1 = Convert.ToByte(sv[0].ToString("X"), 16);
-                byte b2 = Convert.ToByte(sv[1].ToString("X"), 16);
-                byte[] data = { 1, 10, 1, 0, b1, b2, 0, 0 };
-                await App.scrivi.WriteAsync(data);
-                await Task.Delay(100);
-
-                byte[] av = BitConverter.GetBytes(Convert.ToInt16(edAperto.Text.ToString()));
-                b1 = Convert.ToByte(av[0].ToString("X"), 16);
-                b2 = Convert.ToByte(av[1].ToString("X"), 16);
-                data = new byte[] { 1, 10, 2, 0, b1, b2, 0, 0 };
-                await App.scrivi.WriteAsync(data);
-                await Task.Delay(100);
-
-                byte[] fv = BitConverter.GetBytes(Convert.ToInt16(edFrequenza.Text.ToString()));
-                b1 = Convert.ToByte(fv[0].ToString("X"), 16);
-                b2 = Convert.ToByte(fv[1].ToString("X"), 16);
-                data = new byte[] { 1, 10, 4, 0, b1, b2, 0, 0 };
-                await App.scrivi.WriteAsync(data);
-                await Task.Delay(100);
-
-                data = new byte[] { 3, 10, 0, 0, 0, 0, 0, 0 };
-                await App.scrivi.WriteAsync(data);
-                await Task.Delay(100);
-
-                App.attesaApp = false;
-                if (cts != null)
+                try
                 {
-                    cts.Cancel();
-                }
+                    byte[] sv = BitConverter.GetBytes(Convert.ToInt16(edChiuso.Text.ToString())); ;
+                    byte b1 = Convert.ToByte(sv[0].ToString("X"), 16);
+                    byte b2 = Convert.ToByte(sv[1].ToString("X"), 16);
+                    byte[] data = { 1, 10, 1, 0, b1, b2, 0, 0 };
+                    await App.scrivi.WriteAsync(data);
+                    await Task.Delay(100);
 
-                lbMesValvola.Text = String.Format(AppResources.mes_ok_valvola, AppResources.menu_telecomando);
-                aiValvola.IsVisible = false;
+                    byte[] av = BitConverter.GetBytes(Convert.ToInt16(edAperto.Text.ToString()));
+                    b1 = Convert.ToByte(av[0].ToString("X"), 16);
+                    b2 = Convert.ToByte(av[1].ToString("X"), 16);
+                    data = new byte[] { 1, 10, 2, 0, b1, b2, 0, 0 };
+                    await App.scrivi.WriteAsync(data);
+                    await Task.Delay(100);
+
+                    byte[] fv = BitConverter.GetBytes(Convert.ToInt16(edFrequenza.Text.ToString()));
+                    b1 = Convert.ToByte(fv[0].ToString("X"), 16);
+                    b2 = Convert.ToByte(fv[1].ToString("X"), 16);
+                    data = new byte[] { 1, 10, 4, 0, b1, b2, 0, 0 };
+                    await App.scrivi.WriteAsync(data);
+                    await Task.Delay(100);
+
+                    data = new byte[] { 3, 10, 0, 0, 0, 0, 0, 0 };
+                    await App.scrivi.WriteAsync(data);
+                    await Task.Delay(100);
+
+                    App.attesaApp = false;
+                    if (cts != null)
+                    {
+                        cts.Cancel();
+                    }
+
+                    lbMesValvola.Text = String.Format(AppResources.mes_ok_valvola, AppResources.menu_telecomando);
+                    aiValvola.IsVisible = false;
+                }
+                catch (Exception)
+                {
+                    App.attesaApp = false;
+                    slMesValvola.IsVisible = false;
+                    grValvola.IsVisible = true;
+                    App.myPadre.CentralinaOccupata();
+                }
             }
             else
             {
