@@ -16,12 +16,12 @@ using Xunit;
 namespace RenneNix.Tests
 {
     /// <summary>
-    /// Un test per ogni lavoro dell'app (J1..J15 di PLAN.md)
+    /// Un test per ogni lavoro dell'app
     /// </summary>
     public class LavoriTests
     {
         [Fact]
-        public void J1_start_opens_my_cars_loads_the_files_and_follows_the_bluetooth_switch()
+        public void Start_opens_my_cars_loads_the_files_and_follows_the_bluetooth_switch()
         {
             var rossa = new Centralina("T_Rossa");
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa }, login: true, lettura: new ana_Lettura { p1 = 123 });
@@ -36,7 +36,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public void J2_search_lists_each_new_centralina_and_warns_when_none()
+        public void Search_lists_each_new_centralina_and_warns_when_none()
         {
             using (var s = new Sessione(new[] { new Centralina("T_A"), new Centralina("X_Altro"), new Centralina("T_B") }))
             {
@@ -51,7 +51,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public void J3_register_a_car_writes_auto_txt()
+        public void Register_a_car_writes_auto_txt()
         {
             var rossa = new Centralina("T_Rossa");
             using var s = new Sessione(new[] { rossa });
@@ -68,7 +68,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public void J4_connect_finds_the_characteristics_and_tapping_the_connected_car_shows_the_remote()
+        public void Connect_finds_the_characteristics_and_tapping_the_connected_car_shows_the_remote()
         {
             var rossa = new Centralina("T_Rossa");
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa });
@@ -84,7 +84,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public void J5_remote_writes_the_mode_and_highlights_what_the_centralina_reports()
+        public void Remote_writes_the_mode_and_highlights_what_the_centralina_reports()
         {
             var rossa = new Centralina("T_Rossa");
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa });
@@ -97,7 +97,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public async Task J6_graph_draws_the_dot_the_envelope_and_highlights_the_mode()
+        public async Task Graph_draws_the_dot_the_envelope_and_highlights_the_mode()
         {
             var rossa = new Centralina("T_Rossa") { AccelerazioneX = 300, AccelerazioneY = -200 };
             var massimi = new ana_Lettura { p1 = 981, p2 = 981, p3 = 981, p4 = 981, p5 = 981, p6 = 981, p7 = 981, p8 = 981 };
@@ -130,7 +130,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public void J7_back_disconnects_saves_the_maxima_and_then_closes_the_app()
+        public void Back_disconnects_saves_the_maxima_and_then_closes_the_app()
         {
             var rossa = new Centralina("T_Rossa") { AccelerazioneY = 500 };
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa });
@@ -146,7 +146,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public void J8_radio_remote_learns_a_pulse_and_resets_with_a_waiting_text()
+        public void Radio_remote_learns_a_pulse_and_resets_with_a_waiting_text()
         {
             var rossa = new Centralina("T_Rossa");
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa });
@@ -171,7 +171,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public void J9_new_remote_starts_the_search()
+        public void New_remote_starts_the_search()
         {
             using var s = new Sessione(new[] { new Centralina("T_Rossa") });
             s.Attendi("New car 1");
@@ -181,7 +181,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public void J10_controller_info_shows_the_device_information_and_delete_data_forgets_everything()
+        public void Controller_info_shows_the_device_information_and_delete_data_forgets_everything()
         {
             var rossa = new Centralina("T_Rossa");
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa }, login: true);
@@ -199,7 +199,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public void J11_installer_login_asks_the_password_by_mail_or_phone()
+        public void Installer_login_asks_the_password_by_mail_or_phone()
         {
             var rossa = new Centralina("T_Rossa");
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa });
@@ -213,7 +213,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public void J12_valve_values_are_set_and_saved_on_the_centralina()
+        public void Valve_values_are_set_and_saved_on_the_centralina()
         {
             var rossa = new Centralina("T_Rossa");
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa }, login: true);
@@ -232,7 +232,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public void J13_orientation_cycles_the_mountings_and_calibrates_the_axes()
+        public void Orientation_cycles_the_mountings_and_calibrates_the_axes()
         {
             // Montata dietro, il montaggio mostrato all'inizio
             var rossa = new Centralina("T_Rossa", 35, 875, 0);
@@ -256,7 +256,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public void J14_menu_lists_the_entries_for_the_connection_and_closes()
+        public void Menu_lists_the_entries_for_the_connection_and_closes()
         {
             var rossa = new Centralina("T_Rossa");
             using var s = new Sessione(new[] { rossa }, salvate: new[] { rossa });
@@ -273,7 +273,7 @@ namespace RenneNix.Tests
         }
 
         [Fact]
-        public async Task J15_messages_show_the_title_and_text_of_each_key_and_close()
+        public async Task Messages_show_the_title_and_text_of_each_key_and_close()
         {
             using var s = new Sessione(new Centralina[0]);
             s.Attendi("No controller found.");
