@@ -653,7 +653,7 @@ namespace RenneNix
             // ---------------
             // Tolleranza
             // ---------------
-            short versione = (short)(20);
+            short tolleranza = (short)(20);
 
             // -----------------
             // Disconnetti
@@ -692,49 +692,49 @@ namespace RenneNix
                 foreach (ana_Punti myPunti in App.listaPunti)
                 {
                     // 12
-                    if (myPunti.x > -versione && myPunti.x < versione && myPunti.y > App.lettura.p1)
+                    if (myPunti.x > -tolleranza && myPunti.x < tolleranza && myPunti.y > App.lettura.p1)
                     {
                         // Aggiorno il Valore massimo
                         App.lettura.p1 = myPunti.y;
                     }
                     // 3
-                    if (myPunti.y > -versione && myPunti.y < versione && myPunti.x > App.lettura.p3)
+                    if (myPunti.y > -tolleranza && myPunti.y < tolleranza && myPunti.x > App.lettura.p3)
                     {
                         // Aggiorno il Valore massimo
                         App.lettura.p3 = myPunti.x;
                     }
                     // 6
-                    if (myPunti.x > -versione && myPunti.x < versione && myPunti.y < App.lettura.p5)
+                    if (myPunti.x > -tolleranza && myPunti.x < tolleranza && myPunti.y < App.lettura.p5)
                     {
                         // Aggiorno il Valore massimo
                         App.lettura.p5 = myPunti.y;
                     }
                     // 9
-                    if (myPunti.y > -versione && myPunti.y < versione && myPunti.x < App.lettura.p7)
+                    if (myPunti.y > -tolleranza && myPunti.y < tolleranza && myPunti.x < App.lettura.p7)
                     {
                         // Aggiorno il Valore massimo
                         App.lettura.p7 = myPunti.x;
                     }
                     // 1
-                    if (myPunti.y > (myPunti.x - versione) && myPunti.y < (myPunti.x + versione) && myPunti.y > App.lettura.p2)
+                    if (myPunti.y > (myPunti.x - tolleranza) && myPunti.y < (myPunti.x + tolleranza) && myPunti.y > App.lettura.p2)
                     {
                         // Aggiorno il Valore massimo
                         App.lettura.p2 = myPunti.y;
                     }
                     // 4
-                    if (Math.Abs(myPunti.y) > (myPunti.x - versione) && Math.Abs(myPunti.y) < (myPunti.x + versione) && myPunti.y < App.lettura.p4)
+                    if (Math.Abs(myPunti.y) > (myPunti.x - tolleranza) && Math.Abs(myPunti.y) < (myPunti.x + tolleranza) && myPunti.y < App.lettura.p4)
                     {
                         // Aggiorno il Valore massimo
                         App.lettura.p4 = myPunti.y;
                     }
                     // 7
-                    if (myPunti.y > (myPunti.x - versione) && myPunti.y < (myPunti.x + versione) && myPunti.y < App.lettura.p6)
+                    if (myPunti.y > (myPunti.x - tolleranza) && myPunti.y < (myPunti.x + tolleranza) && myPunti.y < App.lettura.p6)
                     {
                         // Aggiorno il Valore massimo
                         App.lettura.p6 = myPunti.y;
                     }
                     // 10
-                    if (myPunti.y > (-myPunti.x - versione) && myPunti.y < (-myPunti.x + versione) && myPunti.y > App.lettura.p8)
+                    if (myPunti.y > (-myPunti.x - tolleranza) && myPunti.y < (-myPunti.x + tolleranza) && myPunti.y > App.lettura.p8)
                     {
                         // Aggiorno il Valore massimo
                         App.lettura.p8 = myPunti.y;

@@ -54,7 +54,7 @@ namespace RenneNix
             TapPulsante.Tapped += TapPulsante_Tapped;
 
             // Center box
-            ScrollView scrollkview = new ScrollView
+            ScrollView scrollView = new ScrollView
             {
             };
             StackLayout slCentrale = new StackLayout
@@ -185,11 +185,11 @@ namespace RenneNix
                     },
                 }
             };
-            scrollkview.Content = slCentrale;
+            scrollView.Content = slCentrale;
 
 
             slTutto.Children.Add(slTitolo);
-            slTutto.Children.Add(scrollkview);
+            slTutto.Children.Add(scrollView);
             slTutto.Children.Add(new Frame
             {
                 Style = (Style)Application.Current.Resources["frPulsante"],

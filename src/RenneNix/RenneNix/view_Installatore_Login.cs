@@ -45,7 +45,7 @@ namespace RenneNix
             TapPulsante.Tapped += TapPulsante_Tapped;
 
             // Center box
-            ScrollView scrollkview = new ScrollView();
+            ScrollView scrollView = new ScrollView();
             StackLayout slCentrale = new StackLayout
             {
                 Style = (Style)Application.Current.Resources["slCentrale"],
@@ -130,9 +130,9 @@ namespace RenneNix
                     },
                 }
             };
-            scrollkview.Content = slCentrale;
+            scrollView.Content = slCentrale;
             slTutto.Children.Add(slTitolo);
-            slTutto.Children.Add(scrollkview);
+            slTutto.Children.Add(scrollView);
             slTutto.Children.Add(new Frame
                 {
                     Style = (Style)Application.Current.Resources["frPulsante"],

@@ -120,7 +120,7 @@ namespace RenneNix
 
             slElenco.Children.Add(indicatoreRes);
 
-            EventHandler<Plugin.BLE.Abstractions.EventArgs.DeviceEventArgs> Adap = (s, a) =>
+            EventHandler<Plugin.BLE.Abstractions.EventArgs.DeviceEventArgs> dispositivoTrovato = (s, a) =>
             {
                 String nomeDis;
                 Boolean flag;
@@ -206,7 +206,7 @@ namespace RenneNix
                 }
             };
 
-            App.adapter.DeviceDiscovered += Adap;
+            App.adapter.DeviceDiscovered += dispositivoTrovato;
 
             await App.adapter.StartScanningForDevicesAsync();
 

@@ -249,19 +249,19 @@ namespace RenneNix
 
                             if (App.sistema_operativo == "IOS")
                             {
-                                numSerInfo = 1;
-                                numServizio = 0;
+                                numServizio = 1;
+                                numSerInfo = 0;
                             }
                             else
                             {
-                                numSerInfo = 3;
-                                numServizio = 2;
+                                numServizio = 3;
+                                numSerInfo = 2;
                             }
 
                             services = await App.Dispositivo.GetServicesAsync();
-                            App.scrivi = await services[numSerInfo].GetCharacteristicAsync(Guid.Parse("45adc301-58aa-1093-7821-cd3265213409"));
-                            App.leggi = await services[numSerInfo].GetCharacteristicAsync(Guid.Parse("45adc302-58aa-1093-7821-cd3265213409"));
-                            App.info = await services[numServizio].GetCharacteristicsAsync();
+                            App.scrivi = await services[numServizio].GetCharacteristicAsync(Guid.Parse("45adc301-58aa-1093-7821-cd3265213409"));
+                            App.leggi = await services[numServizio].GetCharacteristicAsync(Guid.Parse("45adc302-58aa-1093-7821-cd3265213409"));
+                            App.info = await services[numSerInfo].GetCharacteristicsAsync();
 
                             App.connesso = argomento.Parameter.ToString();
 

@@ -38,8 +38,8 @@ namespace RenneNix
 		
 		public view_StatoInstallazione()
         {
-            TapGestureRecognizer tgrTabOrientamento = new TapGestureRecognizer();
-            tgrTabOrientamento.Tapped += TapTab_Tapped;
+            TapGestureRecognizer tgrTab = new TapGestureRecognizer();
+            tgrTab.Tapped += TapTab_Tapped;
 
             App.nomeView = "Installazione";
 
@@ -47,14 +47,14 @@ namespace RenneNix
 
             StackLayout slTitolo = new StackLayout { Style = (Style)Application.Current.Resources["slTitolo"] };
             StackLayout slTabSinistra = new StackLayout { Style = (Style)Application.Current.Resources["slTab"] };
-            tgrTabOrientamento.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding { Source = "Valvola" });
-            slTabSinistra.GestureRecognizers.Add(tgrTabOrientamento);
+            tgrTab.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding { Source = "Valvola" });
+            slTabSinistra.GestureRecognizers.Add(tgrTab);
 
             StackLayout slTabDestra = new StackLayout { Style = (Style)Application.Current.Resources["slTab"] };
-            tgrTabOrientamento = new TapGestureRecognizer();
-            tgrTabOrientamento.Tapped += TapTab_Tapped;
-            tgrTabOrientamento.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding { Source = "Orientamento" });
-            slTabDestra.GestureRecognizers.Add(tgrTabOrientamento);
+            tgrTab = new TapGestureRecognizer();
+            tgrTab.Tapped += TapTab_Tapped;
+            tgrTab.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding { Source = "Orientamento" });
+            slTabDestra.GestureRecognizers.Add(tgrTab);
 
 
             lbTab1 = new Label { Text = RenneNix.Resx.AppResources.titolo_cambia_valvola, Style = (Style)Application.Current.Resources["lbTab"]};
@@ -131,14 +131,14 @@ namespace RenneNix
             slValvola = new StackLayout { Orientation = StackOrientation.Vertical, Spacing = 0, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor=(Color)Application.Current.Resources["colore_principale"]};
 
             slMesValvola = new StackLayout { Orientation = StackOrientation.Vertical, Spacing = 0, IsVisible = false, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = (Color)Application.Current.Resources["colore_principale"] };
-            ScrollView scrlA15M = new ScrollView { VerticalOptions = LayoutOptions.CenterAndExpand };
-            StackLayout slScrlA15M = new StackLayout { Style = (Style)Application.Current.Resources["slCentrale"], BackgroundColor = (Color)Application.Current.Resources["colore_principale"] };
+            ScrollView scrlMesValvola = new ScrollView { VerticalOptions = LayoutOptions.CenterAndExpand };
+            StackLayout slScrlMesValvola = new StackLayout { Style = (Style)Application.Current.Resources["slCentrale"], BackgroundColor = (Color)Application.Current.Resources["colore_principale"] };
             lbMesValvola = new Label { Text = AppResources.mes_attendere_installazione, TextColor = (Color)Application.Current.Resources["colore_bianco"], Style = (Style)Application.Current.Resources["lbDescrizione"] };
-            slScrlA15M.Children.Add(lbMesValvola);
+            slScrlMesValvola.Children.Add(lbMesValvola);
             aiValvola = new ActivityIndicator { Color = (Color)Application.Current.Resources["colore_principale"], IsRunning = true };
-            slScrlA15M.Children.Add(aiValvola);
-            scrlA15M.Content = slScrlA15M;
-            slMesValvola.Children.Add(scrlA15M);
+            slScrlMesValvola.Children.Add(aiValvola);
+            scrlMesValvola.Content = slScrlMesValvola;
+            slMesValvola.Children.Add(scrlMesValvola);
 
             grValvola = new Grid { RowSpacing = 0, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = (Color)Application.Current.Resources["colore_bianco"] };
             grValvola.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });  //1 Titolo
@@ -210,14 +210,14 @@ namespace RenneNix
         {
             slOrientamento = new StackLayout { Orientation = StackOrientation.Vertical, Spacing = 0, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand };
             slMesOrientamento = new StackLayout { Orientation = StackOrientation.Vertical, Spacing = 0, IsVisible = false, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = (Color)Application.Current.Resources["colore_principale"] };
-            ScrollView scrlA15 = new ScrollView { VerticalOptions = LayoutOptions.CenterAndExpand };
-            StackLayout slScrlA15 = new StackLayout { Style = (Style)Application.Current.Resources["slCentrale"], BackgroundColor = (Color)Application.Current.Resources["colore_principale"] };
+            ScrollView scrlMesOrientamento = new ScrollView { VerticalOptions = LayoutOptions.CenterAndExpand };
+            StackLayout slScrlMesOrientamento = new StackLayout { Style = (Style)Application.Current.Resources["slCentrale"], BackgroundColor = (Color)Application.Current.Resources["colore_principale"] };
             lbMesOrientamento = new Label { Text = AppResources.mes_attendere_installazione, TextColor = (Color)Application.Current.Resources["colore_bianco"], Style = (Style)Application.Current.Resources["lbDescrizione"] };
-            slScrlA15.Children.Add(lbMesOrientamento);
+            slScrlMesOrientamento.Children.Add(lbMesOrientamento);
             aiOrientamento = new ActivityIndicator { Color = Color.White, IsRunning = true };
-            slScrlA15.Children.Add(aiOrientamento);
-            scrlA15.Content = slScrlA15;
-            slMesOrientamento.Children.Add(scrlA15);
+            slScrlMesOrientamento.Children.Add(aiOrientamento);
+            scrlMesOrientamento.Content = slScrlMesOrientamento;
+            slMesOrientamento.Children.Add(scrlMesOrientamento);
 
             grOrientamento = new Grid { RowSpacing = 0, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = (Color)Application.Current.Resources["colore_principale"] };
             grOrientamento.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });  //1 Titolo
@@ -228,12 +228,12 @@ namespace RenneNix
             StackLayout slTitoloGrandeOrientamento = new StackLayout { Style = (Style)Application.Current.Resources["slTitoloGrande"] };
             Label lbTitoloGrandeOrientamento = new Label { Text = AppResources.titolo_scegli_orientamento, Style = (Style)Application.Current.Resources["lbTitolo"] };
             StackLayout slMenuTitoloOrientamento = new StackLayout { Style = (Style)Application.Current.Resources["slMenuTitolo"] };
-            TapGestureRecognizer tgrInformazioneGrafico = new TapGestureRecognizer();
-            tgrInformazioneGrafico.Tapped += TapInfo_Tapped;
-            tgrInformazioneGrafico.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding { Source = "mes_orientamento1" });
-            slMenuTitoloOrientamento.GestureRecognizers.Add(tgrInformazioneGrafico);
-            Image imgInfoGrafico = new Image { Source = "information_variant_white.png", Style = (Style)Application.Current.Resources["imgMenuTitolo"] };
-            slMenuTitoloOrientamento.Children.Add(imgInfoGrafico);
+            TapGestureRecognizer tgrInformazioneOrientamento = new TapGestureRecognizer();
+            tgrInformazioneOrientamento.Tapped += TapInfo_Tapped;
+            tgrInformazioneOrientamento.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding { Source = "mes_orientamento1" });
+            slMenuTitoloOrientamento.GestureRecognizers.Add(tgrInformazioneOrientamento);
+            Image imgInfoOrientamento = new Image { Source = "information_variant_white.png", Style = (Style)Application.Current.Resources["imgMenuTitolo"] };
+            slMenuTitoloOrientamento.Children.Add(imgInfoOrientamento);
             slTitoloGrandeOrientamento.Children.Add(lbTitoloGrandeOrientamento);
             slTitoloGrandeOrientamento.Children.Add(slMenuTitoloOrientamento);
             slCorpoOrientamento.Children.Add(slTitoloGrandeOrientamento);
@@ -270,10 +270,10 @@ namespace RenneNix
 
             Frame frOrientamento = new Frame { Style = (Style)Application.Current.Resources["frPulsante"], BackgroundColor = (Color)Application.Current.Resources["colore_secondario"] };
             Label lbOrientamento = new Label { Text = AppResources.btn_orientamento, Style = (Style)Application.Current.Resources["lbPulsante"], TextColor = (Color)Application.Current.Resources["colore_principale"] };
-            TapGestureRecognizer btnMotore = new TapGestureRecognizer();
-            btnMotore.Tapped += TapOrientamento_Tapped;
+            TapGestureRecognizer btnOrientamento = new TapGestureRecognizer();
+            btnOrientamento.Tapped += TapOrientamento_Tapped;
             frOrientamento.Content = lbOrientamento;
-            frOrientamento.GestureRecognizers.Add(btnMotore);
+            frOrientamento.GestureRecognizers.Add(btnOrientamento);
 
             grOrientamento.Children.Add(slCorpoOrientamento, 0, 0);
             grOrientamento.Children.Add(grInizioOrientamento, 0, 1);
@@ -402,15 +402,15 @@ namespace RenneNix
                 await ScriviAssi(inizialeX, inizialeY, inizialeZ, cts.Token);
                 await Task.Delay(2000);
                 int valoreX;
-                int accV = 9000, pa = 9000, mxx = 9000; ;
+                int minimoX = 9000, minimoInizialeY = 9000, minimoInizialeX = 9000; ;
                 for (int i = 1; i < vX.Count; i++)
                 {
-                    if (mxx > Math.Abs(vX[i])) { mxx = Math.Abs(vX[i]); }
-                    if (pa > Math.Abs(vY[i])) { pa = Math.Abs(vY[i]); }
+                    if (minimoInizialeX > Math.Abs(vX[i])) { minimoInizialeX = Math.Abs(vX[i]); }
+                    if (minimoInizialeY > Math.Abs(vY[i])) { minimoInizialeY = Math.Abs(vY[i]); }
                 }
 
-                pXI = mxx;
-                pYI = pa;
+                pXI = minimoInizialeX;
+                pYI = minimoInizialeY;
 
                 valoreX = inizialeX + 10;
                 vX = new List<int>();
@@ -418,13 +418,13 @@ namespace RenneNix
                 await App.leggi.StopUpdatesAsync();
                 await ScriviAssi(valoreX, inizialeY, inizialeZ, cts.Token);
                 await Task.Delay(1000);
-                accV = 9000;
+                minimoX = 9000;
                 for (int i = 1; i < vX.Count; i++)
                 {
-                    if (accV > Math.Abs(vX[i]))
-                    { accV = Math.Abs(vX[i]); }
+                    if (minimoX > Math.Abs(vX[i]))
+                    { minimoX = Math.Abs(vX[i]); }
                 }
-                if (pP > accV) { pP = accV; }
+                if (pP > minimoX) { pP = minimoX; }
 
                 valoreX = inizialeX - 10;
                 vX = new List<int>();
@@ -432,13 +432,13 @@ namespace RenneNix
                 await App.leggi.StopUpdatesAsync();
                 await ScriviAssi(valoreX, inizialeY, inizialeZ, cts.Token);
                 await Task.Delay(1000);
-                accV = 9000;
+                minimoX = 9000;
                 for (int i = 1; i < vX.Count; i++)
                 {
-                    if (accV > Math.Abs(vX[i]))
-                    { accV = Math.Abs(vX[i]); }
+                    if (minimoX > Math.Abs(vX[i]))
+                    { minimoX = Math.Abs(vX[i]); }
                 }
-                if (pN > accV) { pN = accV; }
+                if (pN > minimoX) { pN = minimoX; }
 
                 if (pXI > pN)
                 {
@@ -473,34 +473,34 @@ namespace RenneNix
                         await App.leggi.StopUpdatesAsync();
                         await ScriviAssi(valoreX, inizialeY, inizialeZ, cts.Token);
                         await Task.Delay(1000);
-                        accV = 9000;
+                        minimoX = 9000;
                         for (int z = 1; z < vX.Count; z++)
                         {
-                            if (accV > Math.Abs(vX[z]))
+                            if (minimoX > Math.Abs(vX[z]))
                             {
-                                accV = Math.Abs(vX[z]);
+                                minimoX = Math.Abs(vX[z]);
                             }
                         }
                         if (versoX == "+")
                         {
-                            if (pP <= accV)
+                            if (pP <= minimoX)
                             {
                                 break;
                             }
                             else
                             {
-                                pP = accV;
+                                pP = minimoX;
                             }
                         }
                         else
                         {
-                            if (pN <= accV)
+                            if (pN <= minimoX)
                             {
                                 break;
                             }
                             else
                             {
-                                pN = accV;
+                                pN = minimoX;
                             }
                         }
                     }
@@ -515,15 +515,15 @@ namespace RenneNix
                 await App.leggi.StopUpdatesAsync();
                 await ScriviAssi(inizialeX, valoreY, inizialeZ, cts.Token);
                 await Task.Delay(1000);
-                int xry = 9000;
+                int minimoY = 9000;
                 for (int i = 1; i < vY.Count; i++)
                 {
-                    if (xry > Math.Abs(vY[i]))
+                    if (minimoY > Math.Abs(vY[i]))
                     {
-                        xry = Math.Abs(vY[i]);
+                        minimoY = Math.Abs(vY[i]);
                     }
                 }
-                if (pP > xry) { pP = xry; }
+                if (pP > minimoY) { pP = minimoY; }
 
                 valoreY = inizialeY - 10;
                 vX = new List<int>();
@@ -531,13 +531,13 @@ namespace RenneNix
                 await App.leggi.StopUpdatesAsync();
                 await ScriviAssi(inizialeX, valoreY, inizialeZ, cts.Token);
                 await Task.Delay(1000);
-                xry = 9000;
+                minimoY = 9000;
                 for (int i = 1; i < vY.Count; i++)
                 {
-                    if (xry > Math.Abs(vY[i]))
-                    { xry = Math.Abs(vY[i]); }
+                    if (minimoY > Math.Abs(vY[i]))
+                    { minimoY = Math.Abs(vY[i]); }
                 }
-                if (pN > xry) { pN = xry; }
+                if (pN > minimoY) { pN = minimoY; }
                 versoY = "";
                 if (pYI > pN)
                 {
@@ -572,34 +572,34 @@ namespace RenneNix
                         await App.leggi.StopUpdatesAsync();
                         await ScriviAssi(inizialeX, valoreY, inizialeZ, cts.Token);
                         await Task.Delay(1000);
-                        xry = 9000;
+                        minimoY = 9000;
                         for (int z = 1; z < vY.Count; z++)
                         {
-                            if (xry > Math.Abs(vY[z]))
+                            if (minimoY > Math.Abs(vY[z]))
                             {
-                                xry = Math.Abs(vY[z]);
+                                minimoY = Math.Abs(vY[z]);
                             }
                         }
                         if (versoY == "+")
                         {
-                            if (pP < xry)
+                            if (pP < minimoY)
                             {
                                 break;
                             }
                             else
                             {
-                                pP = xry;
+                                pP = minimoY;
                             }
                         }
                         else
                         {
-                            if (pN < xry)
+                            if (pN < minimoY)
                             {
                                 break;
                             }
                             else
                             {
-                                pN = xry;
+                                pN = minimoY;
                             }
                         }
                     }
@@ -665,12 +665,12 @@ namespace RenneNix
                     byte[] c1 = { b[2], b[3] };
                     byte[] c2 = { b[4], b[5] };
 
-                    short asvX = BitConverter.ToInt16(c1, 0);
-                    short asvY = BitConverter.ToInt16(c2, 0);
+                    short asvY = BitConverter.ToInt16(c1, 0);
+                    short asvX = BitConverter.ToInt16(c2, 0);
 
                     Device.BeginInvokeOnMainThread(() => {
-                        vY.Add(asvX);
-                        vX.Add(asvY);
+                        vY.Add(asvY);
+                        vX.Add(asvX);
                     });
                 }
             };

@@ -63,7 +63,7 @@ namespace RenneNix
 			Color = SKColors.Yellow,
 			StrokeWidth=1.5f
 		};
-		SKPaint GrayFillPanint = new SKPaint
+		SKPaint riempimentoNero = new SKPaint
 		{
 			Style = SKPaintStyle.Fill,
 			Color = SKColors.Black,
@@ -795,7 +795,7 @@ namespace RenneNix
 			}
 			short puntoX = Convert.ToInt16(posizioneX);
 
-			App.disegno_punto.DrawCircle(puntoX, puntoY, dimensionePunto, GrayFillPanint);
+			App.disegno_punto.DrawCircle(puntoX, puntoY, dimensionePunto, riempimentoNero);
 			App.disegno_punto.Restore();
 		}
 

@@ -172,8 +172,8 @@ namespace RenneNix
 
 		private async void CaricaElencoAuto() {
 			DependencyService.Get<IAccessoFile> ().GetLocalFilePath ("elenco_veicoli.txt");
-			var filePath = await FileSystem.Current.LocalStorage.GetFileAsync ("elenco_veicoli.txt");
-			var content = await filePath.ReadAllTextAsync ();
+			var file = await FileSystem.Current.LocalStorage.GetFileAsync ("elenco_veicoli.txt");
+			var content = await file.ReadAllTextAsync ();
 			elencoVeicoli = JsonConvert.DeserializeObject<List<Model.ana_Veicoli>> (content);
 			IEnumerable<string> listaMarca = new List<string> () ;
 			listaMarca = elencoVeicoli.Select (x => x.Marca).Distinct () ;
