@@ -653,7 +653,7 @@ namespace RenneNix
             // ---------------
             // Tolleranza
             // ---------------
-            short tolleranza = (short)(20);
+            short tolleranza = 20;
 
             // -----------------
             // Disconnetti

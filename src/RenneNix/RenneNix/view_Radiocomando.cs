@@ -257,14 +257,12 @@ namespace RenneNix
                     });
                 }
             }
-            catch (DeviceConnectionException ex)
+            catch (DeviceConnectionException)
             {
-                var d = ex.ToString();
                 Errore();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var d = ex.ToString();
                 Errore();
             }
         }

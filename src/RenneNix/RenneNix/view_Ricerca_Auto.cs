@@ -240,7 +240,7 @@ namespace RenneNix
 
                             Label lbAuto = new Label
                             {
-                                Text = AppResources.titolo_new_car + " " + Convert.ToInt16(i + 1).ToString(),
+                                Text = AppResources.titolo_new_car + " " + (i + 1),
                                 Style = (Style)Application.Current.Resources["lbAuto"],
                                 TextColor = (Color)Application.Current.Resources["colore_principale"],
                             };

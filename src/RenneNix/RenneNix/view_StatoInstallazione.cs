@@ -160,7 +160,7 @@ namespace RenneNix
             slCorpoValvola.Children.Add(slTitoloValvola);
 
             ScrollView scrCentroValvola = new ScrollView();
-            StackLayout slCentroValvola = new StackLayout { Spacing = 0, Orientation = StackOrientation.Vertical, BackgroundColor = (Color)Color.White };
+            StackLayout slCentroValvola = new StackLayout { Spacing = 0, Orientation = StackOrientation.Vertical, BackgroundColor = Color.White };
             Label lbPredefinitoValvola = new Label { Text = AppResources.label_valvola_predefinita, Style = (Style)Application.Current.Resources["lbEditPredefinito"] };
             StackLayout slChiusaValvola = new StackLayout { Spacing = 0, Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand };
             lbChiuso = new Label { Text = AppResources.label_duty_chiusa, Style = (Style)Application.Current.Resources["lbEditValvola"] };
@@ -402,7 +402,7 @@ namespace RenneNix
                 await ScriviAssi(inizialeX, inizialeY, inizialeZ, cts.Token);
                 await Task.Delay(2000);
                 int valoreX;
-                int minimoX = 9000, minimoInizialeY = 9000, minimoInizialeX = 9000; ;
+                int minimoX = 9000, minimoInizialeY = 9000, minimoInizialeX = 9000;
                 for (int i = 1; i < vX.Count; i++)
                 {
                     if (minimoInizialeX > Math.Abs(vX[i])) { minimoInizialeX = Math.Abs(vX[i]); }
@@ -638,22 +638,22 @@ namespace RenneNix
         {
             await App.leggi.StopUpdatesAsync();
             byte[] pvX = BitConverter.GetBytes(asseX);
-            byte b1 = Convert.ToByte(pvX[0].ToString("X"), 16);
-            byte b2 = Convert.ToByte(pvX[1].ToString("X"), 16);
+            byte b1 = pvX[0];
+            byte b2 = pvX[1];
             byte[] data2 = { 1, 9, 1, 0, b1, b2, 0, 0 };
             await App.scrivi.WriteAsync(data2);
             await Task.Delay(100);
 
             byte[] pvY = BitConverter.GetBytes(asseY);
-            b1 = Convert.ToByte(pvY[0].ToString("X"), 16);
-            b2 = Convert.ToByte(pvY[1].ToString("X"), 16);
+            b1 = pvY[0];
+            b2 = pvY[1];
             data2 = new byte[] { 1, 9, 2, 0, b1, b2, 0, 0 };
             await App.scrivi.WriteAsync(data2);
             await Task.Delay(100);
 
             byte[] pvZ = BitConverter.GetBytes(asseZ);
-            b1 = Convert.ToByte(pvZ[0].ToString("X"), 16);
-            b2 = Convert.ToByte(pvZ[1].ToString("X"), 16);
+            b1 = pvZ[0];
+            b2 = pvZ[1];
             data2 = new byte[] { 1, 9, 4, 0, b1, b2, 0, 0 };
             await App.scrivi.WriteAsync(data2);
             await Task.Delay(100);
@@ -719,23 +719,23 @@ namespace RenneNix
                 grValvola.IsVisible = false;
                 try
                 {
-                    byte[] sv = BitConverter.GetBytes(Convert.ToInt16(edChiuso.Text.ToString())); ;
-                    byte b1 = Convert.ToByte(sv[0].ToString("X"), 16);
-                    byte b2 = Convert.ToByte(sv[1].ToString("X"), 16);
+                    byte[] sv = BitConverter.GetBytes(Convert.ToInt16(edChiuso.Text));
+                    byte b1 = sv[0];
+                    byte b2 = sv[1];
                     byte[] data = { 1, 10, 1, 0, b1, b2, 0, 0 };
                     await App.scrivi.WriteAsync(data);
                     await Task.Delay(100);
 
-                    byte[] av = BitConverter.GetBytes(Convert.ToInt16(edAperto.Text.ToString()));
-                    b1 = Convert.ToByte(av[0].ToString("X"), 16);
-                    b2 = Convert.ToByte(av[1].ToString("X"), 16);
+                    byte[] av = BitConverter.GetBytes(Convert.ToInt16(edAperto.Text));
+                    b1 = av[0];
+                    b2 = av[1];
                     data = new byte[] { 1, 10, 2, 0, b1, b2, 0, 0 };
                     await App.scrivi.WriteAsync(data);
                     await Task.Delay(100);
 
-                    byte[] fv = BitConverter.GetBytes(Convert.ToInt16(edFrequenza.Text.ToString()));
-                    b1 = Convert.ToByte(fv[0].ToString("X"), 16);
-                    b2 = Convert.ToByte(fv[1].ToString("X"), 16);
+                    byte[] fv = BitConverter.GetBytes(Convert.ToInt16(edFrequenza.Text));
+                    b1 = fv[0];
+                    b2 = fv[1];
                     data = new byte[] { 1, 10, 4, 0, b1, b2, 0, 0 };
                     await App.scrivi.WriteAsync(data);
                     await Task.Delay(100);

@@ -175,8 +175,7 @@ namespace RenneNix
 			var file = await FileSystem.Current.LocalStorage.GetFileAsync ("elenco_veicoli.txt");
 			var content = await file.ReadAllTextAsync ();
 			elencoVeicoli = JsonConvert.DeserializeObject<List<Model.ana_Veicoli>> (content);
-			IEnumerable<string> listaMarca = new List<string> () ;
-			listaMarca = elencoVeicoli.Select (x => x.Marca).Distinct () ;
+			IEnumerable<string> listaMarca = elencoVeicoli.Select (x => x.Marca).Distinct () ;
 			await Task.Run(async () => {
 				await Task.Delay(1);
 				Device.BeginInvokeOnMainThread(() => {
