@@ -1,11 +1,11 @@
 // Stand-in for a RenneNix centralina, the device the radio reaches (a device can't be had here). Its services come
 // in Android's order: Generic Access, Generic Attribute, Device Information (six values), the RenneNix service
 // with 45adc301 (write) and 45adc302 (notify); on iOS, which does not list the first two, from Device Information.
-// It takes the frames [command, object, maskl, maskh, lo, hi, 0, 0], and refuses them once disconnected: command 1
-// sets, 3 saves what is set of that object; object 8 the mode, 9 the axes (mask 1 x, 2 y, 4 z; tenths of a degree),
-// 10 the valve, 6 the radio-remote line (pressed while not 0). While updates are on it notifies about every 100 ms
-// [0, mode, y lo, y hi, x lo, x hi, 0, 0]: the car's acceleration plus gravity in cm/s2, seen through the difference
-// between the mounting and the axes written.
+// It takes the frames [command, object, maskl, maskh, lo, hi, 0, 0] (once disconnected it refuses them, the reads
+// and the start of the updates): command 1 sets, 3 saves what is set of that object; object 8 the mode, 9 the axes
+// (mask 1 x, 2 y, 4 z; tenths of a degree), 10 the valve, 6 the radio-remote line (pressed while not 0). While
+// updates are on it notifies about every 100 ms [0, mode, y lo, y hi, x lo, x hi, 0, 0]: the car's acceleration
+// plus gravity in cm/s2, seen through the difference between the mounting and the axes written.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,7 +48,7 @@ namespace Plugin.BLE
                 new Servizio(new Caratteristica(Uuid(0x2A00), Encoding.UTF8.GetBytes(Name)), new Caratteristica(Uuid(0x2A01), new byte[2])),
                 new Servizio(new Caratteristica(Uuid(0x2A05), new byte[4])),
                 new Servizio(new[] { 0x2A25, 0x2A27, 0x2A26, 0x2A28, 0x2A29, 0x2A24 }
-                    .Select((uuid, i) => new Caratteristica(Uuid(uuid), Encoding.UTF8.GetBytes(Informazioni[i]))).ToArray()),
+                    .Select((uuid, i) => new Caratteristica(Uuid(uuid), Encoding.UTF8.GetBytes(Informazioni[i])) { Centralina = this }).ToArray()),
                 new Servizio(new Caratteristica(Guid.Parse("45adc301-58aa-1093-7821-cd3265213409"), new byte[8]) { Scrittura = Ricevi, Centralina = this },
                     new Caratteristica(Guid.Parse("45adc302-58aa-1093-7821-cd3265213409"), new byte[8]) { Notifica = Lettura, Centralina = this }),
             }.Skip(Piattaforma == "iOS" ? 2 : 0).ToList());
@@ -116,15 +116,24 @@ namespace Plugin.BLE
         public Centralina Centralina;
         public event EventHandler<CharacteristicUpdatedEventArgs> ValueUpdated;
 
-        public Task<byte[]> ReadAsync() => Task.FromResult(Value);
-
-        /// <summary>Fails once the centralina is disconnected.</summary>
-        public Task<bool> WriteAsync(byte[] data)
+        /// <summary>Reading, writing and starting the updates fail once the centralina is disconnected.</summary>
+        void Connessa()
         {
             if (!Centralina.Connessa)
             {
                 throw new DeviceConnectionException(Centralina.Id, Centralina.Name, "Device not connected");
             }
+        }
+
+        public Task<byte[]> ReadAsync()
+        {
+            Connessa();
+            return Task.FromResult(Value);
+        }
+
+        public Task<bool> WriteAsync(byte[] data)
+        {
+            Connessa();
             Scrittura(data);
             return Task.FromResult(true);
         }
@@ -132,6 +141,7 @@ namespace Plugin.BLE
         /// <summary>Notifies on the caller's thread until the updates stop or the centralina disconnects.</summary>
         public Task StartUpdatesAsync()
         {
+            Connessa();
             Notifiche(++giro);
             return Task.CompletedTask;
         }

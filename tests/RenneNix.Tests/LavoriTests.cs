@@ -54,8 +54,12 @@ namespace RenneNix.Tests
         public void Register_a_car_writes_auto_txt()
         {
             var rossa = new Centralina("T_Rossa");
-            using var s = new Sessione(new[] { rossa });
-            s.Attendi("New car 1");
+            using var s = new Sessione(new[] { rossa, new Centralina("T_Blu") }.Concat(Enumerable.Range(1, 4).Select(i => new Centralina("X_" + i))).ToArray());
+            s.Attendi("Scan again");
+            // Le due centraline trovate a 3 ms l'una dall'altra, prima che la lista le mostri
+            ((Radio)CrossBluetoothLE.Current).ScanTimeout = 21;
+            s.Esegui("tap Scan again");
+            s.Attendi("Scan again");
             s.Esegui("tap New car 1");
             Assert.Contains("Fill in all the fields.", s.Esegui("tap Save"));
             s.Esegui("tap OK");
@@ -94,6 +98,13 @@ namespace RenneNix.Tests
             Assert.Equal(2, rossa.Impostati[(8, 1)]);
             Assert.Contains("(mode0.png 0.3)", schermo);
             Assert.Contains(Resx.AppResources.desc_mode2, s.Esegui("tap information_variant.png"));
+
+            // Centralina disconnessa: un modo non scritto e le letture non avviate lo dicono
+            CrossBluetoothLE.Current.Adapter.DisconnectDeviceAsync(rossa);
+            s.Esegui("tap close.png", "tap M1");
+            s.Attendi(Resx.AppResources.mes_centralina_occupata);
+            s.Esegui("tap close.png", "tap menu.png", "tap Graph");
+            s.Attendi(Resx.AppResources.mes_centralina_occupata);
         }
 
         [Fact]
@@ -120,6 +131,10 @@ namespace RenneNix.Tests
             inviluppo.PaintSurface += (o, e) => (dentro, fuori) = (Pixel(e.Surface, 240, 160), Pixel(e.Surface, 300, 160));
             await Device.InvokeOnMainThreadAsync(() => { inviluppo.InvalidateSurface(); return 0; });
             Assert.Equal((SKColors.Yellow, (byte)0), (dentro, fuori.Alpha));
+
+            // Il grafico lasciato non ascolta piu' le letture
+            s.Esegui("tap menu.png", "tap Remote");
+            Assert.Equal(1, Sessione.Gestori(App.leggi, "ValueUpdated"));
         }
 
         static SKColor Pixel(SKSurface superficie, int x, int y)
@@ -143,6 +158,11 @@ namespace RenneNix.Tests
 
             s.Esegui("back");
             Assert.True(s.Telefono.Chiusa);
+
+            // Ripresa e connessa, chiede di nuovo
+            s.Connetti("Rossa");
+            Assert.Contains("Disconnect from the car?", s.Esegui("back"));
+            Assert.False(s.Telefono.Chiusa);
         }
 
         [Fact]
@@ -190,12 +210,18 @@ namespace RenneNix.Tests
             string schermo = s.Attendi(rossa.Informazioni[5]);
             Assert.All(rossa.Informazioni, valore => Assert.Contains(valore, schermo));
 
+            // Centralina disconnessa: messaggio
+            CrossBluetoothLE.Current.Adapter.DisconnectDeviceAsync(rossa);
+            s.Esegui("tap menu.png", "tap Controller info");
+            s.Attendi(Resx.AppResources.mes_centralina_occupata);
+            s.Esegui("tap close.png");
+
             Assert.Contains(Resx.AppResources.mes_domanda_reset, s.Esegui("tap Delete data"));
             s.Esegui("tap Yes");
             s.Attendi("Data deleted.");
             s.Esegui("tap OK");
             s.Attendi("New car 1");
-            Assert.False(File.Exists(s.Percorso("Auto.txt")) || File.Exists(s.Percorso("Login.txt")) || App.loginEffettuato || rossa.Connessa);
+            Assert.False(File.Exists(s.Percorso("Auto.txt")) || File.Exists(s.Percorso("Login.txt")) || App.loginEffettuato || App.connesso != "");
         }
 
         [Fact]
@@ -246,6 +272,7 @@ namespace RenneNix.Tests
             s.Attendi("Mounting saved. Go to Graph to check it.", 60);
             Assert.InRange(rossa.Salvati[(9, 1)], 25, 45);
             Assert.InRange(rossa.Salvati[(9, 2)], 865, 885);
+            Assert.Equal(0, Sessione.Gestori(App.leggi, "ValueUpdated"));
 
             // Centralina disconnessa: messaggio, e la calibrazione da rifare
             CrossBluetoothLE.Current.Adapter.DisconnectDeviceAsync(rossa);
@@ -283,7 +310,7 @@ namespace RenneNix.Tests
                 ["mode0"] = R("mode0") + "\n" + R("desc_mode0"),
                 ["mode3"] = R("mode3") + "\n" + R("desc_mode3"),
                 ["info_newcar"] = R("info_new_car"),
-                ["info_installazione"] = R("info_new_car"),
+                ["info_installazione"] = R("info_installazione"),
                 ["info_grafico"] = R("info_grafico"),
                 ["mes_orientamento1"] = R("mes_orientamento1"),
                 ["centralina_occupata"] = "Attention\n" + R("mes_centralina_occupata"),

@@ -74,13 +74,14 @@ namespace RenneNix.Tests
             using var s = new Sessione(new[] { a, b }, salvate: new[] { b });
             s.Attendi("My cars");
             s.Esegui("tap New car");
-            s.Attendi("New car 1");
+            s.Attendi("Scan again");
             s.Esegui("tap Scan again");
             s.Attendi("Scan again");
             string schermo = s.Esegui("");
             Assert.Single(Regex.Matches(schermo, "New car 1"));
             Assert.DoesNotContain("New car 2", schermo);
             Assert.Equal(new[] { a }, App.deviceList);
+            Assert.Equal(0, Sessione.Gestori(CrossBluetoothLE.Current.Adapter, "DeviceDiscovered"));
         }
 
         [Fact]

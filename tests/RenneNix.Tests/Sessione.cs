@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json;
 using PCLStorage;
 using Plugin.BLE;
@@ -46,6 +47,15 @@ namespace RenneNix.Tests
         }
 
         public string Percorso(string nome) => Path.Combine(Cartella, nome);
+
+        /// <summary>
+        /// Quanti gestori dell'evento l'app tiene sull'oggetto
+        /// </summary>
+        public static int Gestori(object fonte, string evento)
+        {
+            var gestori = (Delegate)fonte.GetType().GetField(evento, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fonte);
+            return gestori?.GetInvocationList().Length ?? 0;
+        }
 
         /// <summary>
         /// Esegue le righe come il head; torna l'ultimo schermo

@@ -836,6 +836,7 @@ namespace RenneNix
             // Controlla se e' su android con telefono connesso
             if (App.sistema_operativo != "IOS" && App.connesso != "")
             {
+                flagUscita = true;
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     // Domanda

@@ -213,12 +213,20 @@ namespace RenneNix
         private async void LetturaDati()
         {
             await Task.Delay(100);
-            dataSerial = await App.info[0].ReadAsync();
-            dataHardware = await App.info[1].ReadAsync();
-            dataFirmware = await App.info[2].ReadAsync();
-            dataSoftware = await App.info[3].ReadAsync();
-            dataManu = await App.info[4].ReadAsync();
-            dataModel = await App.info[5].ReadAsync();
+            try
+            {
+                dataSerial = await App.info[0].ReadAsync();
+                dataHardware = await App.info[1].ReadAsync();
+                dataFirmware = await App.info[2].ReadAsync();
+                dataSoftware = await App.info[3].ReadAsync();
+                dataManu = await App.info[4].ReadAsync();
+                dataModel = await App.info[5].ReadAsync();
+            }
+            catch (Exception)
+            {
+                App.myPadre.CentralinaOccupata();
+                return;
+            }
 
             Device.BeginInvokeOnMainThread(
               () =>

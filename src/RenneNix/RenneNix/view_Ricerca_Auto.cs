@@ -167,6 +167,7 @@ namespace RenneNix
                         if (flag == true)
                         {
                             App.deviceList.Add(a.Device);
+                            int numero = App.deviceList.Count;
                             Task.Run(async () =>
                             {
                                 await Task.Delay(10);
@@ -181,7 +182,7 @@ namespace RenneNix
 
                                     Label lbAuto = new Label
                                     {
-                                        Text = AppResources.titolo_new_car + " " + App.deviceList.Count,
+                                        Text = AppResources.titolo_new_car + " " + numero,
                                         Style = (Style)Application.Current.Resources["lbAuto"],
                                         TextColor = (Color)Application.Current.Resources["colore_principale"],
                                     };
@@ -191,7 +192,7 @@ namespace RenneNix
 
                                     frTapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding
                                     {
-                                        Source = App.deviceList[App.deviceList.Count - 1].Name + ";" + App.deviceList[App.deviceList.Count - 1].Id,
+                                        Source = a.Device.Name + ";" + a.Device.Id,
                                     });
 
                                     frElenco.Content = lbAuto;
@@ -211,6 +212,7 @@ namespace RenneNix
             await App.adapter.StartScanningForDevicesAsync();
 
             await App.adapter.StopScanningForDevicesAsync();
+            App.adapter.DeviceDiscovered -= dispositivoTrovato;
 
             if (App.deviceList.Count == 0)
             {

@@ -31,6 +31,7 @@ namespace RenneNix
         Image imgOrientamento;
         List<int> vY, vX;
         CancellationTokenSource cts;
+        EventHandler<Plugin.BLE.Abstractions.EventArgs.CharacteristicUpdatedEventArgs> assiAggiornati;
         Label lbAperto, lbChiuso, lbFrequenza, lbOrientamentoPredefinito;
         Label lbMesValvola, lbMesOrientamento;
         Entry edAperto, edChiuso, edFrequenza;
@@ -620,6 +621,7 @@ namespace RenneNix
                 {
                     cts.Cancel();
                 }
+                App.leggi.ValueUpdated -= assiAggiornati;
 
                 lbMesOrientamento.Text = String.Format(AppResources.mes_ok_orientamento, AppResources.menu_grafico);
                 aiOrientamento.IsVisible = false;
@@ -657,7 +659,8 @@ namespace RenneNix
             data2 = new byte[] { 1, 9, 4, 0, b1, b2, 0, 0 };
             await App.scrivi.WriteAsync(data2);
             await Task.Delay(100);
-            App.leggi.ValueUpdated += (o, args) =>
+            App.leggi.ValueUpdated -= assiAggiornati;
+            assiAggiornati = (o, args) =>
             {
                 if (!ct.IsCancellationRequested)
                 {
@@ -674,6 +677,7 @@ namespace RenneNix
                     });
                 }
             };
+            App.leggi.ValueUpdated += assiAggiornati;
             await App.leggi.StartUpdatesAsync();
         }
 

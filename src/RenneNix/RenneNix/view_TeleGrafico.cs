@@ -16,6 +16,7 @@ namespace RenneNix
 	public class view_TeleGrafico :ContentView
 	{
 		CancellationTokenSource cts;
+		EventHandler<CharacteristicUpdatedEventArgs> datiAggiornati;
 
 		StackLayout slGlobale;
 
@@ -157,6 +158,7 @@ namespace RenneNix
 			{
 				cts.Cancel();
 			}
+			App.leggi.ValueUpdated -= datiAggiornati;
 		}
 
 		private async Task LetturaDati(CancellationToken ct)
@@ -164,7 +166,7 @@ namespace RenneNix
 			try
 			{
 				funzioni.Ritarda_Secondi(1);
-				App.leggi.ValueUpdated += (o, args) =>
+				datiAggiornati = (o, args) =>
 				{
 					if (!ct.IsCancellationRequested)
 					{
@@ -175,19 +177,22 @@ namespace RenneNix
 						LetturaPunti(b);
 					}
 				};
+				App.leggi.ValueUpdated += datiAggiornati;
 
 				await App.leggi.StartUpdatesAsync();
 			}
 			catch (Plugin.BLE.Abstractions.Exceptions.DeviceConnectionException) {
- 
+				App.myPadre.CentralinaOccupata();
 			}
 			catch (Plugin.BLE.Abstractions.Exceptions.DeviceDiscoverException)
 			{
+				App.myPadre.CentralinaOccupata();
 			}
 			catch (Plugin.BLE.Abstractions.Exceptions.CharacteristicReadException)
 			{
+				App.myPadre.CentralinaOccupata();
 			}
-			catch (Exception) { }
+			catch (Exception) { App.myPadre.CentralinaOccupata(); }
 			
 		}
 
@@ -442,10 +447,10 @@ namespace RenneNix
 
 			}
 			catch (DeviceConnectionException) {
-                
+                App.myPadre.CentralinaOccupata();
             } 
 			catch (Exception) {
-                
+                App.myPadre.CentralinaOccupata();
             }
             
 		}
@@ -752,7 +757,7 @@ namespace RenneNix
 
 				SKPoint[] puntoDisegno = new[] { punto1, punto2, punto3, punto4, punto5, punto6, punto7, punto8 };
 
-				SKPath path = new SKPath();
+				using SKPath path = new SKPath();
 				path.FillType = SKPathFillType.Winding;
 
 				path.AddPoly(puntoDisegno, true);

@@ -105,7 +105,7 @@ namespace RenneNix
             if (messaggio == "info_installazione")
             {
                 tit = "";
-                descrizione = RenneNix.Resx.AppResources.info_new_car;
+                descrizione = RenneNix.Resx.AppResources.info_installazione;
             }
 
             if (messaggio == "info_grafico")

@@ -158,6 +158,12 @@ namespace RenneNix.Resx {
             }
         }
         
+        internal static string info_installazione {
+            get {
+                return ResourceManager.GetString("info_installazione", resourceCulture);
+            }
+        }
+        
         internal static string info_new_car {
             get {
                 return ResourceManager.GetString("info_new_car", resourceCulture);
